@@ -235,7 +235,7 @@ public partial class GameUISystem : MonoBehaviour
                      _fbRT.gameObject.SetActive(false);
                      // Time is only unfrozen if the pause menu is not also open, otherwise closing
                      // the form would resume play under it.
-                     if (!_pmOpen) Time.timeScale = 1f;
+                     if (!_pmOpen && !_goShown && !_winShown) Time.timeScale = 1f;
                  });
     }
 
@@ -255,7 +255,7 @@ public partial class GameUISystem : MonoBehaviour
         if (_fbStatusLbl    != null) _fbStatusLbl.text     = "";
 
         byte[] body = Encoding.UTF8.GetBytes(BuildFeedbackJson());
-        var req = new UnityWebRequest("https://feedback.example/api/feedback", "POST");
+        var req = new UnityWebRequest(FeedbackURL, "POST");
         req.uploadHandler   = new UploadHandlerRaw(body);
         req.downloadHandler = new DownloadHandlerBuffer();
         req.SetRequestHeader("Content-Type", "application/json");

@@ -157,7 +157,7 @@ public partial class GameUISystem : MonoBehaviour {
     TextMeshProUGUI Lbl(string n, Transform p, string text, int fs,
                          FontStyles style, Color col) {return Lbl(n, p, text, fs, style, col, GameUISystem.F.Body); }
 
-    RectTransform R(string n, Transform p, Vector2 sz) {
+    RectTransform R(string n, Transform p, Vector2 sz = default) {
         var g=new GameObject(n); g.transform.SetParent(p,false);
         var rt=g.AddComponent<RectTransform>(); rt.sizeDelta=sz;
         rt.anchorMin=rt.anchorMax=rt.pivot=V2(.5f,.5f); rt.anchoredPosition=Vector2.zero;

@@ -103,6 +103,7 @@ public partial class GameUISystem : MonoBehaviour
     [Header("Win Screen")]
     [Tooltip("URL to open when 'See Leaderboard' button is clicked.")]
     public string LeaderboardURL = "https://example.com/leaderboard";
+    [Tooltip("Endpoint the feedback form POSTs its JSON to.")] public string FeedbackURL = "https://feedback.example/api/feedback";
     /// <summary>
     /// These defaults are hidden from the Inspector, so editing a scene cannot change the 1440 ×
     /// 900 card size.

@@ -121,8 +121,6 @@ public partial class GameUISystem : MonoBehaviour
         public Color           GpAccent;
     }
 
-    enum F { Heading, Body, Sub }
-
     /// <summary>
     /// One stacked, close-on-tap connection prompt.
     /// </summary>

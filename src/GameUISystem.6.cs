@@ -383,6 +383,7 @@ public partial class GameUISystem : MonoBehaviour
         // The flag is cleared before the child panels close, so a re-entrant toggle sees the menu
         // as closed.
         _pmOpen = false;
+        fk = keepPaused;   // only the dome hand-off (row 3) keeps the sidebar's return to the dome
         // With keepPaused the game stays frozen while the menu animates away.
         if (!keepPaused) Time.timeScale = 1f;
         // The controls and quit-confirm panels close together with the menu, so neither is left

@@ -27,6 +27,13 @@ public class SearchObjectAttribute : PropertyAttribute
     }
 }
 
+public class FancyHeaderAttribute : PropertyAttribute
+{
+    public string text, color;
+    public float size, space;
+    public FancyHeaderAttribute(string text, float size, string color, float space) { this.text = text; this.size = size; this.color = color; this.space = space; }
+}
+
 public static class TimerExtensions
 {
     public static void AttachTimer(this MonoBehaviour behaviour, float duration, Action onComplete,

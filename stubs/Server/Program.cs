@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Threading;
 
-public static class Program
+public static class ServerMain
 {
     public static void Main(string[] args)
     {

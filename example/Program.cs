@@ -1,0 +1,67 @@
+// The example host: does Unity's part for the game's scripts on the stand-in engine. It registers the scenes
+// (GameScenes), loads the first, runs the frame loop and reads typed commands from stdin:
+//   wait S | press KEY | hold KEY S | axis NAME V | tap X Y | click TEXT | type TEXT | drag NAME DX DY | screen | scene NAME | quit
+// Options: --mobile (mobile platform), --gamepad (a pad connected), --server URL (the stand-in server; default
+// GAME_SERVER_URL or http://127.0.0.1:5080).
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    const float Frame = 1f / 60f;
+
+    public static int Main(string[] args)
+    {
+        GameScenes.Mobile = args.Contains("--mobile");
+        GameScenes.Gamepad = args.Contains("--gamepad");
+        int s = Array.IndexOf(args, "--server");
+        if (s >= 0 && s + 1 < args.Length) GameScenes.ServerUrl = args[s + 1];
+        GameScenes.Register();
+        SceneManager.LoadScene(0);
+        EngineHost.Run(0.1f);
+
+        string line;
+        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            if (line == "quit") break;
+            try { Run(line); }
+            catch (Exception e) { Console.WriteLine($"! {line}: {e.Message}"); }
+        }
+        return 0;
+    }
+
+    static float F(string v) => float.Parse(v, CultureInfo.InvariantCulture);
+
+    static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+
+    public static void Run(string line)
+    {
+        string[] p = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string rest = line.Substring(p[0].Length).Trim();
+        switch (p[0])
+        {
+            case "wait": EngineHost.Run(F(p[1])); return;
+            case "press": InputDevice.Press(Key(p[1])); break;
+            case "hold": InputDevice.Hold(Key(p[1]), F(p[2])); EngineHost.Run(F(p[2])); break;
+            case "axis": InputDevice.SetAxis(p[1], F(p[2])); break;
+            case "tap": UIHost.Tap(new Vector2(F(p[1]), F(p[2]))); break;
+            case "click": if (!UIHost.Click(rest)) Console.WriteLine($"! no visible button '{rest}'"); break;
+            case "type": UIHost.Type(rest); break;
+            case "drag": UIHost.Drag(p[1], F(p[2]), F(p[3])); break;
+            case "scene": SceneManager.LoadScene(rest); break;
+            case "screen":
+                Console.WriteLine("--- screen ---");
+                foreach (var t in UIHost.ScreenText()) Console.WriteLine(t);
+                Console.WriteLine("--------------");
+                return;
+            default: Console.WriteLine($"! unknown command '{p[0]}'"); return;
+        }
+        EngineHost.Run(4 * Frame);
+    }
+}
