@@ -1,13 +1,11 @@
-// Stand-in for namespaces the scripts import without naming their types (NWH.SB3 sound package, Papae.UnitySDK,
-// GENX.Controls) and for Unity.VisualScripting's collection extensions that NarrativeManager calls on a HashSet.
+// Stand-in for namespaces the scripts import without naming their types (NWH.SB3 sound package, Papae.UnitySDK)
+// and for Unity.VisualScripting's collection extensions that NarrativeManager calls on a HashSet.
 using System;
 using System.Collections.Generic;
 
 namespace NWH.SB3 { internal static class NamespacePlaceholder { } }
 
 namespace Papae.UnitySDK.Extensions { internal static class NamespacePlaceholder { } }
-
-namespace GENX.Controls { internal static class NamespacePlaceholder { } }
 
 namespace Unity.VisualScripting
 {
