@@ -1,5 +1,0 @@
-using Xunit;
-
-public class ServerTests : GameTest
-{
-}
