@@ -62,6 +62,7 @@ namespace UnityEngine.UI
             var controls = new List<Selectable>();
             foreach (var d in drawn)
             {
+                if (d.world) continue;
                 var sel = d.graphic.GetComponentInParent<Selectable>();
                 if (sel != null && !controls.Contains(sel) && sel.IsActive() && sel.IsInteractable()) controls.Add(sel);
             }
@@ -171,36 +172,47 @@ namespace UnityEngine.UI
             return true;
         }
 
-        // The visible UI texts of screen-space canvases, top to bottom, then left to right.
+        // The visible UI texts (world-space canvases seen through the main camera), top to bottom, then left to right. A text
+        // fully covered by an opaque graphic drawn above it is not visible.
         public static List<string> ScreenText()
         {
             var screen = new Rect(0, 0, Screen.width, Screen.height);
-            var items = new List<(string text, Rect r)>();
-            foreach (var d in UIScene.Collect())
+            var drawn = UIScene.Collect();
+            var items = new List<(string text, Rect r, UIScene.Drawn d)>();
+            var opaque = new List<(Rect r, UIScene.Drawn d)>();
+            foreach (var d in drawn)
             {
-                string s = null;
                 var g = d.graphic;
+                var rt = g.rectTransform;
+                if (rt == null || d.alpha * g.color.a <= 0.01f) continue;
+                Rect r = UIScene.ScreenRect(rt, d.world);
+                string s = null;
                 if (g is TMP_Text tmp) s = tmp.displayText;
                 else if (g is Text txt) s = txt.supportRichText ? System.Text.RegularExpressions.Regex.Replace(txt.text, "<[^>]+>", "") : txt.text;
-                if (s == null) continue;
+                else
+                {
+                    if (!d.world && d.alpha * g.color.a >= 0.95f) opaque.Add((UIScene.Intersect(r, d.clip), d));
+                    continue;
+                }
                 s = string.Join(" ", s.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).Where(x => x.Length > 0));
-                if (s.Length == 0 || d.alpha * g.color.a <= 0.01f) continue;
-                var rt = g.rectTransform;
-                if (rt == null) continue;
-                Rect r = UIScene.ScreenRect(rt);
+                if (s.Length == 0) continue;
+                Rect vis;
                 if (r.width <= 0 || r.height <= 0)
                 {
                     // A zero-size rect still shows its (overflowing) text unless it is scaled away.
                     var ls = rt.lossyScale;
-                    if (ls.x == 0 || ls.y == 0 || !d.clip.Contains(r.center) || !screen.Contains(r.center)) continue;
+                    if (d.world || ls.x == 0 || ls.y == 0 || !d.clip.Contains(r.center) || !screen.Contains(r.center)) continue;
+                    vis = new Rect(r.center, Vector2.zero);
                 }
                 else
                 {
-                    Rect vis = UIScene.Intersect(UIScene.Intersect(r, d.clip), screen);
+                    vis = UIScene.Intersect(UIScene.Intersect(r, d.clip), screen);
                     if (vis.width <= 0 || vis.height <= 0) continue;
                 }
-                items.Add((s, r));
+                items.Add((s, vis, d));
             }
+            items.RemoveAll(it => opaque.Any(o => Above(o.d, it.d) && Covers(o.r, it.r)));
+
             // Rows by centre height (items whose centres are within 8 px share a row), then by x.
             items.Sort((a, b) => b.r.center.y.CompareTo(a.r.center.y));
             var result = new List<string>();
@@ -215,5 +227,9 @@ namespace UnityEngine.UI
             }
             return result;
         }
+
+        static bool Above(UIScene.Drawn a, UIScene.Drawn b) => a.sortingOrder != b.sortingOrder ? a.sortingOrder > b.sortingOrder : a.order > b.order;
+
+        static bool Covers(Rect o, Rect r) => o.xMin <= r.xMin + 0.5f && o.yMin <= r.yMin + 0.5f && o.xMax >= r.xMax - 0.5f && o.yMax >= r.yMax - 0.5f;
     }
 }

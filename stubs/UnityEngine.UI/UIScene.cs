@@ -72,13 +72,14 @@ namespace UnityEngine.UI
             public float alpha;          // CanvasGroup alpha product
             public bool interactable, blocksRaycasts;
             public Rect clip;            // screen rect left by RectMask2D parents
+            public bool world;           // on a world-space canvas (seen through the main camera)
         }
 
-        struct Ctx { public Canvas canvas; public int sort; public float alpha; public bool inter, blocks; public Rect clip; }
+        struct Ctx { public Canvas canvas; public int sort; public float alpha; public bool inter, blocks, world; public Rect clip; }
 
         static readonly Rect Huge = new Rect(-1e9f, -1e9f, 2e9f, 2e9f);
 
-        // Every enabled graphic on an active screen-space canvas, in draw order.
+        // Every enabled graphic on an active canvas, in draw order (world-space canvases first, below the screen-space ones).
         internal static List<Drawn> Collect()
         {
             SyncAll();
@@ -87,8 +88,9 @@ namespace UnityEngine.UI
             foreach (var go in EngineHost.AllGameObjects(false))
             {
                 var c = go.GetComponent<Canvas>();
-                if (c == null || !c.isActiveAndEnabled || !c.isRootCanvas || c.renderMode == RenderMode.WorldSpace) continue;
-                var ctx = new Ctx { canvas = c, sort = c.sortingOrder, alpha = 1f, inter = true, blocks = true, clip = Huge };
+                if (c == null || !c.isActiveAndEnabled || !c.isRootCanvas) continue;
+                bool world = c.renderMode == RenderMode.WorldSpace;
+                var ctx = new Ctx { canvas = c, sort = world ? int.MinValue : c.sortingOrder, alpha = 1f, inter = true, blocks = true, clip = Huge, world = world };
                 Visit(go.transform, ctx, list, ref order);
             }
             return list;
@@ -101,7 +103,7 @@ namespace UnityEngine.UI
             if (c != null)
             {
                 if (!c.enabled) return;
-                if (c != ctx.canvas && c.overrideSorting) ctx.sort = c.sortingOrder;
+                if (c != ctx.canvas && c.overrideSorting && !ctx.world) ctx.sort = c.sortingOrder;
                 ctx.canvas = c;
             }
             var g = t.GetComponent<CanvasGroup>();
@@ -111,11 +113,11 @@ namespace UnityEngine.UI
                 else { ctx.alpha *= g.alpha; ctx.inter &= g.interactable; ctx.blocks &= g.blocksRaycasts; }
             }
             var mask = t.GetComponent<RectMask2D>();
-            if (mask != null && mask.enabled && t is RectTransform mrt) ctx.clip = Intersect(ctx.clip, ScreenRect(mrt));
+            if (mask != null && mask.enabled && !ctx.world && t is RectTransform mrt) ctx.clip = Intersect(ctx.clip, ScreenRect(mrt));
             foreach (var gr in t.GetComponents<Graphic>())
             {
                 if (gr == null || !gr.enabled) continue;
-                list.Add(new Drawn { graphic = gr, canvas = ctx.canvas, sortingOrder = ctx.sort, order = order++, alpha = ctx.alpha, interactable = ctx.inter, blocksRaycasts = ctx.blocks, clip = ctx.clip });
+                list.Add(new Drawn { graphic = gr, canvas = ctx.canvas, sortingOrder = ctx.sort, order = order++, alpha = ctx.alpha, interactable = ctx.inter, blocksRaycasts = ctx.blocks, clip = ctx.clip, world = ctx.world });
             }
             for (int i = 0; i < t.childCount; i++) Visit(t.GetChild(i), ctx, list, ref order);
         }
@@ -126,10 +128,19 @@ namespace UnityEngine.UI
             list.Sort((a, b) => a.sortingOrder != b.sortingOrder ? b.sortingOrder.CompareTo(a.sortingOrder) : b.order.CompareTo(a.order));
         }
 
-        internal static Rect ScreenRect(RectTransform rt)
+        internal static Rect ScreenRect(RectTransform rt) => ScreenRect(rt, false);
+
+        // World-space canvases are projected through the main camera (an empty rect when behind it or without a camera).
+        internal static Rect ScreenRect(RectTransform rt, bool world)
         {
             var w = new Vector3[4];
             rt.GetWorldCorners(w);
+            if (world)
+            {
+                var cam = Camera.main;
+                if (cam == null) return new Rect(0, 0, 0, 0);
+                for (int i = 0; i < 4; i++) { w[i] = cam.WorldToScreenPoint(w[i]); if (w[i].z <= 0) return new Rect(0, 0, 0, 0); }
+            }
             float x0 = Mathf.Min(Mathf.Min(w[0].x, w[1].x), Mathf.Min(w[2].x, w[3].x));
             float x1 = Mathf.Max(Mathf.Max(w[0].x, w[1].x), Mathf.Max(w[2].x, w[3].x));
             float y0 = Mathf.Min(Mathf.Min(w[0].y, w[1].y), Mathf.Min(w[2].y, w[3].y));
@@ -170,7 +181,7 @@ namespace UnityEngine.UI
             foreach (var d in drawn)
             {
                 var g = d.graphic;
-                if (!g.raycastTarget || !d.blocksRaycasts || !HasRaycaster(d.canvas)) continue;
+                if (d.world || !g.raycastTarget || !d.blocksRaycasts || !HasRaycaster(d.canvas)) continue;
                 var rt = g.rectTransform;
                 if (rt == null || !d.clip.Contains(p) || !Contains(rt, p)) continue;
                 results.Add(new RaycastResult
