@@ -1,6 +1,6 @@
 // The example host: does Unity's part for the game's scripts on the stand-in engine. It registers the scenes
 // (GameScenes), loads the first, runs the frame loop and reads typed commands from stdin:
-//   wait S | press KEY | hold KEY S | axis NAME V | tap X Y | click TEXT | type TEXT | drag NAME DX DY | screen | scene NAME | quit
+//   wait S | press KEY | hold KEY S | axis NAME V | tap X Y | click TEXT | type TEXT | drag NAME DX DY | screen | sounds | scene NAME | quit
 // Options: --mobile (mobile platform), --gamepad (a pad connected), --server URL (the stand-in server; default
 // GAME_SERVER_URL or http://127.0.0.1:5080).
 using System;
@@ -58,6 +58,12 @@ public static class Program
             case "screen":
                 Console.WriteLine("--- screen ---");
                 foreach (var t in UIHost.ScreenText()) Console.WriteLine(t);
+                Console.WriteLine("--------------");
+                return;
+            case "sounds":   // what the speakers would play: each playing audio source, its clip, volume and pitch
+                Console.WriteLine("--- sounds ---");
+                foreach (var a in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+                    if (a.isPlaying) Console.WriteLine($"{a.name}: {(a.lastClipPlayed != null ? a.lastClipPlayed.name : "-")} vol {a.volume:0.00} pitch {a.pitch:0.00}");
                 Console.WriteLine("--------------");
                 return;
             default: Console.WriteLine($"! unknown command '{p[0]}'"); return;

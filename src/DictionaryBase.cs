@@ -6,9 +6,9 @@ public class DictionaryBase : MonoBehaviour
 {
     public List<DictionaryKey> dictionaryKeys;
     /// <summary>
-    /// Unity does not serialize Dictionary, so this is never filled from the Inspector.
+    /// Unity does not serialize Dictionary, so this is created here and filled by SetUpDictionary.
     /// </summary>
-    public Dictionary<string, string> wordDictionary;
+    public Dictionary<string, string> wordDictionary = new Dictionary<string, string>();
 
     [ReadOnly, SerializeField] internal string wordChosen;
     

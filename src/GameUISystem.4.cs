@@ -166,7 +166,7 @@ public partial class GameUISystem : MonoBehaviour
         }
         // A null or empty MoreBody hides the Learn More button entirely.
         bool hasMore = info.MoreBody != null && info.MoreBody.Length > 0;
-        // The button's parent is the LearnMore rect, so this hides the whole button and its label.
+        // The image sits on the LearnMore rect itself, so this hides the whole button and its label.
         if (_sLearnMoreImg != null) _sLearnMoreImg.gameObject.SetActive(hasMore);
         ApplySidebarTheme();
         // Cancel any close tween still running, or its completion would deactivate the panel and

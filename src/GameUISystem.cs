@@ -373,6 +373,7 @@ public partial class GameUISystem : MonoBehaviour
     {
         yield return null;
         if (!OnboardingOnce || !_obSessionDone) StartCoroutine(RunOnboarding());
+        ShowWeaponSwitchTip();   // its card waits for the tutorial above to finish
     }
 
     /// Applies the given line spacing to the main body texts.

@@ -11,8 +11,8 @@ using UnityEngine.Networking;
 /// </summary>
 public class LeaderboardManager : MonoBehaviour
 {
-    private const string BASE_URL     = "https://www.leaderboard.example/api/leaderboard-relay"; // submit + fetch share one origin
-    private const string FETCH_URL    = "https://www.leaderboard.example/api/leaderboard";
+    [SerializeField] private string BASE_URL  = "https://www.leaderboard.example/api/leaderboard-relay"; // submit + fetch share one origin
+    [SerializeField] private string FETCH_URL = "https://www.leaderboard.example/api/leaderboard";
     /// <summary>
     /// Sent as the x-game-token header on submit only; fetch requests do not carry it.
     /// </summary>
