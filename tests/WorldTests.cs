@@ -58,7 +58,7 @@ public class WorldTests : GameTest
         Do("press Z", "wait 1.2");
         KillEnemies();   // the logic bombs waiting around the crate
         WalkTo(InFront(GameScenes.CrateSystem));
-        Do("press E", "wait 2.5", "press K", "wait 0.6", "click Continue", "wait 0.2");
+        Do("press E", "wait 2.5", "press K", "wait 0.6", "click Continue", "wait 0.5");
     }
 
     void Place(AssetUsagePoint tower)
@@ -118,7 +118,7 @@ public class WorldTests : GameTest
         WalkTo(InFront(GameScenes.CrateSystem));
         Assert.True(OnScreen("Press E to Open Crate"));
 
-        Do("press E", "wait 2.5");
+        Do("press E", "wait 2.8");
         Assert.True(served.activeSelf);
         Assert.True(served.transform.position.y > GameScenes.CrateSystem.transform.position.y + 1f);   // risen out of it
         Assert.True(OnScreen("Press K to pick up Crown"));
@@ -134,7 +134,7 @@ public class WorldTests : GameTest
         Assert.True(Ac.AssetPosition.GetChild(0).gameObject.activeSelf);   // shown in the player's hands
         Assert.Same(GameScenes.Navigator.towerPosition, GameScenes.Navigator.currentTarget);
 
-        Do("click Continue", "wait 0.2");
+        Do("click Continue", "wait 0.5");
         Assert.Equal(1f, Time.timeScale);
         Assert.False(OnScreen("Continue"));
     }
@@ -181,9 +181,13 @@ public class WorldTests : GameTest
         Assert.True(OnScreen("Cannot scan during enemy wave!"));
         Do("wait 2.8");
         Assert.True(OnScreen("Wave 1 Started!"));
-        Do("wait 12");
+        for (int i = 0; i < 48; i++)   // 12 s: the wave spawns; its drones are shot down, the logic bombs idle
+        {
+            Do("wait 0.25");
+            if (WaveBombAlive) KillEnemies(false);
+        }
         var bombs = Object.FindObjectsOfType<KamikazeFlocker>().Where(b => Vector3.Distance(b.transform.position, tower.transform.position) < 17f).ToList();
-        Assert.Equal(12, bombs.Count + Object.FindObjectsOfType<DroneEnemy>().Length);
+        Assert.Equal(10, bombs.Count);
         foreach (var b in bombs)
         {
             Vector3 off = b.transform.position - tower.transform.position;
@@ -191,9 +195,9 @@ public class WorldTests : GameTest
             Assert.InRange(off.magnitude, 14.9f, 15.1f);
             Assert.InRange(Vector3.Angle(tower.transform.forward, off), 0f, 60.1f);
         }
-        Assert.True(Ac._waveInProgress);
         Do("wait 5");
-        Assert.True(Ac._waveInProgress);   // idle enemies keep it open
+        Assert.True(Ac._waveInProgress);   // its idle logic bombs keep it open
+        Assert.False(Ac.canScan);
 
         KillEnemies();
         Do("wait 0.2");

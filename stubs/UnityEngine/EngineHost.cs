@@ -148,7 +148,7 @@ namespace UnityEngine
                 s_StartQueue.Clear();
                 foreach (var b in batch)
                 {
-                    if (b.m_Started || !b.m_OnEnabled || b.m_Destroyed) continue;
+                    if (b.m_Started || !b.m_OnEnabled || b.m_Destroyed || DestroyedThisFrame(b)) continue;
                     b.m_Started = true;
                     if (Call(b, "Start") is System.Collections.IEnumerator e) b.StartCoroutine(e);
                 }
@@ -166,6 +166,11 @@ namespace UnityEngine
         // ---- destruction ----
         internal static void QueueDestroy(Object obj, float delay) =>
             s_Destroys.Add(new KeyValuePair<Object, double>(obj, Time.s_Time + Math.Max(0f, delay)));
+
+        // As in Unity, a behaviour whose object was destroyed before its first frame (a duplicate singleton
+        // destroying itself in Awake) never gets Start or Update.
+        static bool DestroyedThisFrame(MonoBehaviour b) =>
+            s_Destroys.Any(d => d.Value <= Time.s_Time + 1e-6 && (ReferenceEquals(d.Key, b) || ReferenceEquals(d.Key, b.m_GameObject)));
 
         static void ProcessDestroys()
         {
