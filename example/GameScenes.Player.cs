@@ -72,7 +72,7 @@ public static partial class GameScenes
 
         // ── The main camera rig ──
         var cam = MainCamera.gameObject;
-        cam.transform.rotation = Quaternion.Euler(45, 180, 0);   // placed south of the player, looking north
+        cam.transform.rotation = Quaternion.Euler(45, 180, 0);   // TopDownCamera reads the yaw as its orbit: south, looking north
         Shaker = cam.AddComponent<CameraShaker>();
         CameraRig = cam.AddComponent<TopDownCamera>();
         CameraRig.Target = Player.transform;

@@ -83,17 +83,14 @@ public static partial class GameScenes
         TowerManager.AvailabilityOnAvailabilityTower = AvailabilityTower.transform.Find("AvailabilityFX").gameObject;
         foreach (var t in new[] { IntegrityTower, ConfidentialityTower, AvailabilityTower })
             TowerManager.CloakTargetRenderers.Add(t.hitPoint.GetComponent<Renderer>());
-        TowerManager.ShieldStatusText = ShieldStatusText ?? HudText("ShieldStatus", new Vector2(0.88f, 0.3f));
-        TowerManager.CloakStatusText = CloakStatusText ?? HudText("CloakStatus", new Vector2(0.88f, 0.26f));
-        TowerManager.AvailabilityStatusText = AvailabilityStatusText ?? HudText("AvailabilityStatus", new Vector2(0.88f, 0.22f));
+        TowerManager.ShieldStatusText = ShieldStatusText;
+        TowerManager.CloakStatusText = CloakStatusText;
+        TowerManager.AvailabilityStatusText = AvailabilityStatusText;
         TowerManager.GlobalNotification = TowerNotice;
-        if (AbilityHUD != null)
-        {
-            AbilityHUD.GameManager = TowerManager;
-            TowerManager.ShieldAbilityButton = AbilityHUD.ShieldButton.gameObject;
-            TowerManager.CloakAbilityButton = AbilityHUD.CloakButton.gameObject;
-            TowerManager.AvailabilityAbilityButton = AbilityHUD.AvailabilityButton.gameObject;
-        }
+        AbilityHUD.GameManager = TowerManager;
+        TowerManager.ShieldAbilityButton = AbilityHUD.ShieldButton.gameObject;
+        TowerManager.CloakAbilityButton = AbilityHUD.CloakButton.gameObject;
+        TowerManager.AvailabilityAbilityButton = AbilityHUD.AvailabilityButton.gameObject;
 
         // ── The crate: opener, lid, prompt, the two spawn patches and the boundary mesh over them ──
         var crateGo = new GameObject("Crate");
@@ -158,7 +155,7 @@ public static partial class GameScenes
         Navigator = navRoot.AddComponent<AssetNavigationSystem>();
         Navigator.arrowImage = arrow;
         Navigator.distanceText = dist.AddComponent<Text>();
-        Navigator.player = Player != null ? Player.transform : null;
+        Navigator.player = Player.transform;
         Navigator.crateOpener = CrateOpen;
         Navigator.towerPosition = ConfidentialityTower.transform;
         CrateSystem.navigationSystem = Navigator;
@@ -171,21 +168,13 @@ public static partial class GameScenes
         Sonar.sec = Child("SonarSparks", sonarGo.transform).AddComponent<ParticleSystem>();
 
         // ── The player's asset controller gets its world; the camera its zoom trigger over the towers and the arrow ──
-        var ac = Player != null ? Player.GetComponent<AssetController>() : null;
-        if (ac != null)
-        {
-            ac.AssetData = ItemDb;
-            ac.AssetHolder = CrateSystem;
-            ac.Sonarfx = Sonar;
-            ac.AssetNavigator = Navigator;
-            ac.TowerAbility = ac.TowerAbility ?? AbilityHUD;
-            ac.canScan = true;   // the level starts ready to scan
-        }
-        if (CameraRig != null)
-        {
-            CameraRig.pntr = navRoot;
-            CameraRig.ZoomTriggers = new[] { new ZoomTrigger { Name = "Towers", Position = new Vector3(0, 0, 10), Radius = 12f, TargetZoom = 10f, Enabled = false } };
-        }
+        PlayerAssets.AssetData = ItemDb;
+        PlayerAssets.AssetHolder = CrateSystem;
+        PlayerAssets.Sonarfx = Sonar;
+        PlayerAssets.AssetNavigator = Navigator;
+        PlayerAssets.canScan = true;   // the level starts ready to scan
+        CameraRig.pntr = navRoot;
+        CameraRig.ZoomTriggers = new[] { new ZoomTrigger { Name = "Towers", Position = new Vector3(0, 0, 10), Radius = 12f, TargetZoom = 10f, Enabled = false } };
     }
 
     // A tower: the usage point (trigger, tag "UsagePoint") with its body (TowerHitPoint, tag "Tower"), the shield

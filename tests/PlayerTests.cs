@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using GENX.Controls;
 using UnityEngine;
 using Xunit;
@@ -23,6 +24,17 @@ public class PlayerTests : GameTest
     }
 
     static string F(float v) => v.ToString(CultureInfo.InvariantCulture);
+
+    // A new play session starts with the game's statics fresh (Unity reloads the domain); the engine stand-in restarts
+    // the clock per test, so the pad's connection check and the pill's hide time of an earlier test are put back.
+    public PlayerTests()
+    {
+        const BindingFlags S = BindingFlags.NonPublic | BindingFlags.Static;
+        typeof(GamepadInput).GetField("_nextConnCheck", S).SetValue(null, 0f);
+        typeof(MobileInteractionButton).GetField("_shown", S).SetValue(null, false);
+        typeof(MobileInteractionButton).GetField("_hiddenAt", S).SetValue(null, -10f);
+        typeof(MobileInteractionButton).GetField("_lastShownFrame", S).SetValue(null, -10);
+    }
 
     [Fact]
     public void Player_walks_with_WASD_the_left_stick_and_the_left_joystick()
@@ -174,13 +186,17 @@ public class PlayerTests : GameTest
         Do("wait 2");
         var shaker = GameScenes.Shaker;
         Assert.Same(shaker, CameraShaker.Instance);
-        shaker.Shake(CameraShaker.ShakePreset.Heavy);
-        Do("wait 0.05");
-        float early = shaker.CurrentPositionOffset.magnitude;
-        Assert.True(early > 0.01f);
-        Assert.Equal(0f, shaker.CurrentPositionOffset.z);   // ShakeZ is off
-        Do("wait 0.3");
-        Assert.True(shaker.CurrentPositionOffset.magnitude < early);
+        shaker.Shake(CameraShaker.ShakePreset.Heavy);   // 0.45 s at 0.28, fading
+        float early = 0f, late = 0f;
+        for (int i = 0; i < 24; i++)
+        {
+            EngineHost.Step();
+            Assert.Equal(0f, shaker.CurrentPositionOffset.z);   // ShakeZ is off
+            float m = shaker.CurrentPositionOffset.magnitude;
+            if (i < 8) early = Mathf.Max(early, m); else late = Mathf.Max(late, m);
+        }
+        Assert.True(early > 0.02f);
+        Assert.True(late < early);
         Do("wait 0.3");
         Assert.Equal(Vector3.zero, shaker.CurrentPositionOffset);
         Assert.Equal(Vector3.zero, shaker.CurrentRotationOffset);

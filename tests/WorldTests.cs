@@ -39,14 +39,13 @@ public class WorldTests : GameTest
     static Vector3 InFront(Component c) => c.transform.position + new Vector3(0, 0, -2);
 
     // Test-only shortcut: drones and the Trojan fall through their HitPoint; logic bombs (which only end by exploding)
-    // are removed when `bombs` is set.
-    static void KillEnemies(bool bombs = true)
+    // are removed, all of them or only those on the move.
+    static void KillEnemies(bool idleBombsToo = true)
     {
         foreach (var hp in Object.FindObjectsOfType<HitPoint>().Where(h => h.GetComponent<DroneHealth>() || h.GetComponent<Trojan>()))
             hp.ApplyDamage(10000f);
-        if (bombs)
-            foreach (var b in Object.FindObjectsOfType<KamikazeFlocker>())
-                Object.Destroy(b.gameObject);
+        foreach (var b in Object.FindObjectsOfType<KamikazeFlocker>())
+            if (idleBombsToo || b.currentState != KamikazeFlocker.EnemyState.Idle) Object.Destroy(b.gameObject);
     }
 
     static bool WaveBombAlive => Object.FindObjectsOfType<KamikazeFlocker>()
