@@ -24,6 +24,7 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(_data);
         Application.persistentDataPath = _data;
         EngineHost.Reset();
+        UnityEngine.Random.InitState(1);   // the same enemy moves every run
         // GamepadInput polls the pad once a second of unscaled time; the clock restarts with each test.
         typeof(GamepadInput).GetField("_nextConnCheck", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
     }

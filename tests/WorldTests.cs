@@ -245,6 +245,7 @@ public class WorldTests : GameTest
             }
             Assert.Equal(i >= 2, ClearWaves());
             Assert.False(OnScreen("System Compromised"));
+            foreach (var t in Towers) t.hitPoint.Heal(t.hitPoint.MaxHealth);   // repaired between trips, as quiz rewards would
         }
         Assert.True(OnScreen("Kingdom Defended!"));
         Assert.Equal(27, _wavesStarted);   // one wave for each of the first four placements, then two, then three
