@@ -233,8 +233,8 @@ public partial class GameUISystem : MonoBehaviour
                  .setOnComplete(() =>
                  {
                      _fbRT.gameObject.SetActive(false);
-                     // Time is only unfrozen if the pause menu is not also open, otherwise closing
-                     // the form would resume play under it.
+                     // Time is only unfrozen if neither the pause menu nor an end card is open,
+                     // otherwise closing the form would resume play under it.
                      if (!_pmOpen && !_goShown && !_winShown) Time.timeScale = 1f;
                  });
     }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -25,8 +26,15 @@ public abstract class GameTest : IDisposable
         Application.persistentDataPath = _data;
         EngineHost.Reset();
         UnityEngine.Random.InitState(1);   // the same enemy moves every run
-        // GamepadInput polls the pad once a second of unscaled time; the clock restarts with each test.
-        typeof(GamepadInput).GetField("_nextConnCheck", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
+        // A new play session starts with the game's statics fresh (Unity reloads the domain); the engine stand-in
+        // restarts the clock per test, so the pad's connection check, the pill's hide time and the once-per-session
+        // onboarding of an earlier test are put back.
+        const BindingFlags S = BindingFlags.NonPublic | BindingFlags.Static;
+        typeof(GamepadInput).GetField("_nextConnCheck", S).SetValue(null, 0f);
+        typeof(MobileInteractionButton).GetField("_shown", S).SetValue(null, false);
+        typeof(MobileInteractionButton).GetField("_hiddenAt", S).SetValue(null, -10f);
+        typeof(MobileInteractionButton).GetField("_lastShownFrame", S).SetValue(null, -10);
+        typeof(GameUISystem).GetField("_obSessionDone", S).SetValue(null, false);
     }
 
     static int FreePort()

@@ -1,6 +1,5 @@
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using GENX.Controls;
 using UnityEngine;
 using Xunit;
@@ -24,17 +23,6 @@ public class PlayerTests : GameTest
     }
 
     static string F(float v) => v.ToString(CultureInfo.InvariantCulture);
-
-    // A new play session starts with the game's statics fresh (Unity reloads the domain); the engine stand-in restarts
-    // the clock per test, so the pad's connection check and the pill's hide time of an earlier test are put back.
-    public PlayerTests()
-    {
-        const BindingFlags S = BindingFlags.NonPublic | BindingFlags.Static;
-        typeof(GamepadInput).GetField("_nextConnCheck", S).SetValue(null, 0f);
-        typeof(MobileInteractionButton).GetField("_shown", S).SetValue(null, false);
-        typeof(MobileInteractionButton).GetField("_hiddenAt", S).SetValue(null, -10f);
-        typeof(MobileInteractionButton).GetField("_lastShownFrame", S).SetValue(null, -10);
-    }
 
     [Fact]
     public void Player_walks_with_WASD_the_left_stick_and_the_left_joystick()

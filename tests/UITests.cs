@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,9 +12,6 @@ public class UITests : GameTest
     static GameUISystem UI => GameScenes.GameUI;
     static Transform Canvas => UI.transform.Find("GameUICanvas");
     static int Toasts => Canvas.Cast<Transform>().Count(t => t.name.StartsWith("Toast_") && t.gameObject.activeSelf);
-    // Each test is a fresh game session: the once-per-session onboarding flag is static.
-    public UITests() =>
-        typeof(GameUISystem).GetField("_obSessionDone", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 
     static string Leaderboard => new HttpClient().GetStringAsync(Server.BaseUrl + "/api/leaderboard?limit=100").Result;
 
