@@ -200,10 +200,10 @@ public static partial class GameScenes
         var noticeTimer = wordListener.gameObject.AddComponent<UnityEvent_Delay>();
         noticeTimer._delay = 3;
         noticeTimer._event.AddListener(() => notice.SetActive(false));
-        wordListener.Event = StoryWordAdded;
+        SetSerialized(wordListener, "gameEvent", StoryWordAdded);
         wordListener.Response.AddListener(_ => { notice.SetActive(true); noticeTimer.Invoke(); });
         var rewardListener = new GameObject("Quiz Reward Listener").AddComponent<GameEventListener>();
-        rewardListener.Event = StoryQuizReward;
+        SetSerialized(rewardListener, "gameEvent", StoryQuizReward);
         rewardListener.Response.AddListener(_ => narrative.ReadScriptByID("reward"));
     }
 

@@ -13,20 +13,6 @@ public abstract class BaseGameEventListener<T, E, UER> : MonoBehaviour
     [Tooltip("Response to invoke when the channel is raised.")]
     public UER Response;
 
-    /// <summary>
-    /// Setting it while enabled moves the registration to the new channel.
-    /// </summary>
-    public E Event
-    {
-        get => gameEvent;
-        set
-        {
-            if (isActiveAndEnabled && gameEvent != null) gameEvent.UnregisterListener(OnEventRaised);
-            gameEvent = value;
-            if (isActiveAndEnabled && gameEvent != null) gameEvent.RegisterListener(OnEventRaised);
-        }
-    }
-
     private void OnEnable()
     {
         if (gameEvent != null)

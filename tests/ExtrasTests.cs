@@ -213,10 +213,17 @@ public class ExtrasTests : GameTest
     {
         Load("Game");
         var ch = ScriptableObject.CreateInstance<IntEvent>();
-        var a = new GameObject("A").AddComponent<IntEventListener>();
-        var b = new GameObject("B").AddComponent<IntEventListener>();
-        Do("wait 0.1");
-        a.Event = ch; b.Event = ch;
+        IntEventListener Listener(string name)   // wired to the channel as the inspector does, then enabled
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var l = go.AddComponent<IntEventListener>();
+            GameScenes.SetSerialized(l, "gameEvent", ch);
+            go.SetActive(true);
+            return l;
+        }
+        var a = Listener("A");
+        var b = Listener("B");
         int got = 0;
         a.Response.AddListener(v => got += v);
         b.Response.AddListener(v => { got += 10 * v; b.gameObject.SetActive(false); });   // unregisters while raising
@@ -224,11 +231,6 @@ public class ExtrasTests : GameTest
         Assert.Equal(11, got);
         ch.Raise(1);
         Assert.Equal(12, got);
-        var other = ScriptableObject.CreateInstance<IntEvent>();
-        a.Event = other;    // moves the registration
-        ch.Raise(1);
-        other.Raise(100);
-        Assert.Equal(112, got);
 
         // A second SoundManager destroys itself; unknown ids play nothing and stop nothing; bad mixer index is ignored.
         var copy = new GameObject("Copy").AddComponent<SoundManager>();
