@@ -2,7 +2,6 @@
 // inventory and the small motion/effect components, each placed as the saved scene holds it.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Audio;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -34,17 +33,6 @@ public static partial class GameScenes
         SetSerialized(Sound, "settings", SoundSettings);
         new GameObject("Scene Injector").AddComponent<SceneInjector>();
         return Sound;
-    }
-
-    // Sets a private [SerializeField] as the inspector does.
-    public static void SetSerialized(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 
     // Event channel assets of the project: made once and kept across scene loads (as Unity keeps loaded assets).
