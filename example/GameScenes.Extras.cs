@@ -106,7 +106,14 @@ public static partial class GameScenes
     static partial void BuildExtras()
     {
         BuildChannelAssets();
-        BuildSound();
+        var sound = BuildSound();
+        // The music rises while a tower's wave runs and returns after it (the towers' wave events, wired as in the
+        // inspector).
+        foreach (var p in UnityEngine.Object.FindObjectsOfType<AssetUsagePoint>(true))
+        {
+            p.OnWaveStarted.AddListener(_ => sound.SetMusicPitchHigh(1f));
+            p.OnWaveCompleted.AddListener(_ => sound.RestoreMusicPitch(1f));
+        }
 
         // Music: the persistent playlist player (the first one survives scene loads; later copies destroy themselves).
         var audio = new GameObject("Music Player");
@@ -289,16 +296,5 @@ public static partial class GameScenes
         var highlight = new Material(Shader.Find("Custom/SonarObjectHighlight")) { name = "Sonar Highlight" };
         beacon.AddComponent<MeshRenderer>().sharedMaterial = highlight;
         beacon.layer = HighlightLayer;
-
-        if (UnityEngine.Object.FindObjectOfType<SonarSphereController>(true) == null)
-        {
-            var sphere = Child("Sonar Sphere", origin);
-            sphere.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/SonarSphere")) { name = "Sonar Sphere" };
-            var ctrl = sphere.AddComponent<SonarSphereController>();
-            ctrl.secondaryFX = Child("Sonar Ring FX", sphere.transform).AddComponent<ParticleSystem>();
-            ctrl.sec = Child("Sonar Spark FX", sphere.transform).AddComponent<ParticleSystem>();
-            SetSerialized(ctrl, "audioSource", sphere.AddComponent<AudioSource>());
-            SetSerialized(ctrl, "pingSound", BlankClip("Sonar Ping", 0.5f));
-        }
     }
 }

@@ -1,6 +1,6 @@
-// Player area of the game scene: the player (movement, asset hands, hit points, projectile), the main camera rig
-// (TopDownCamera + CameraShaker following the player), the tower ability HUD, mobile touch input and the on-screen
-// joysticks, each placed as the saved scene holds it.
+// Player area of the game scene: the player (movement, asset hands, hit points, the two weapons' projectiles), the
+// main camera rig (TopDownCamera + CameraShaker following the player), the tower ability HUD, mobile touch input and
+// the on-screen joysticks, each placed as the saved scene holds it.
 using GENX.Controls;
 using UnityEngine;
 using UnityEngine.UI;
@@ -51,16 +51,10 @@ public static partial class GameScenes
         Child("Label", popup.transform).AddComponent<TextMesh>();
         PlayerHealth.DamagePopupPrefab = EngineHost.Prefab(popup);
 
-        var shot = new GameObject("PlayerProjectile");
-        shot.AddComponent<MeshRenderer>();
-        var shotCol = shot.AddComponent<SphereCollider>();
-        shotCol.isTrigger = true;
-        shotCol.radius = 0.25f;
-        shot.AddComponent<Damage>();
-        shot.AddComponent<PlayerProjectile>();
         PlayerCtrl = Player.AddComponent<PlayerController>();
         PlayerCtrl.MovCharController = mov;
-        PlayerCtrl.ProjectilePrefab = EngineHost.Prefab(shot);
+        PlayerCtrl.ProjectilePrefab = Shot("PlayerProjectile", 0.25f);
+        PlayerCtrl.SecondProjectilePrefab = Shot("PlayerProjectile 2", 0.4f);   // the second weapon (key 2)
 
         PlayerAssets = Player.AddComponent<AssetController>();
         PlayerAssets.PlayerController = PlayerCtrl;
@@ -108,6 +102,18 @@ public static partial class GameScenes
         PlayerCtrl.JoystickControllerLeft = LeftJoystick;
         PlayerCtrl.JoystickControllerRight = RightJoystick;
         jc.SetActive(Mobile);
+    }
+
+    static GameObject Shot(string name, float radius)
+    {
+        var shot = new GameObject(name);
+        shot.AddComponent<MeshRenderer>();
+        var col = shot.AddComponent<SphereCollider>();
+        col.isTrigger = true;
+        col.radius = radius;
+        shot.AddComponent<Damage>();
+        shot.AddComponent<PlayerProjectile>();
+        return EngineHost.Prefab(shot);
     }
 
     static Button AbilityButton(string name, string label, float x, Transform parent)

@@ -1,6 +1,6 @@
-// Save area of the game scene: the SingletonReference that hands the GameStateManager asset (its RandomSeedSO and
-// EconomyManager with the two IntEvent channels) to Init in its Awake, and the persistent LeaderboardManager pointed
-// at the stand-in server's relay.
+// Save area of the game scene: the GameStateManager asset (its RandomSeedSO and EconomyManager with the two IntEvent
+// channels) that the scene's SingletonReference, built last in BuildGame, hands to Init in its Awake, and the
+// persistent LeaderboardManager pointed at the stand-in server's relay.
 using UnityEngine;
 
 public static partial class GameScenes
@@ -33,7 +33,6 @@ public static partial class GameScenes
     static partial void BuildSave()
     {
         BuildStateAssets();
-        new GameObject("SingletonReference").AddComponent<SingletonReference>().GameStateManager = GameState;
 
         // The scene's copy; after the first load the kept instance (DontDestroyOnLoad) destroys the new one.
         var lb = new GameObject("LeaderboardManager").AddComponent<LeaderboardManager>();

@@ -1,7 +1,7 @@
 // World area of the game scene: the TowerGameManager and the three towers (usage points with their hit points,
 // shields, cloaks and effects), the crate with its opener, spawn patches and boundary mesh, the twelve pooled pickups
-// and the ItemDatabase they index, the navigation arrow and the sonar sphere; it hands the player's AssetController
-// its world references. The towers stand north of the player's start, each facing away from the others (its waves
+// and the ItemDatabase they index, the navigation arrow and the sonar sphere with its ping; it hands the player's
+// AssetController its world references and the three towers. The towers stand north of the player's start, each facing away from the others (its waves
 // come on the arc ahead of it, out of the logic bombs' reach of the other towers); the crate sits on one of two small
 // ground patches 54 m apart west and east (it moves at least 50 m after each placement, so it alternates).
 using System.Collections.Generic;
@@ -166,6 +166,8 @@ public static partial class GameScenes
         SetSerialized(Sonar, "autoRepeat", false);
         Sonar.secondaryFX = Child("SonarRing", sonarGo.transform).AddComponent<ParticleSystem>();
         Sonar.sec = Child("SonarSparks", sonarGo.transform).AddComponent<ParticleSystem>();
+        SetSerialized(Sonar, "audioSource", sonarGo.AddComponent<AudioSource>());
+        SetSerialized(Sonar, "pingSound", BlankClip("Sonar Ping", 0.5f));
 
         // ── The player's asset controller gets its world; the camera its zoom trigger over the towers and the arrow ──
         PlayerAssets.AssetData = ItemDb;
@@ -173,6 +175,7 @@ public static partial class GameScenes
         PlayerAssets.Sonarfx = Sonar;
         PlayerAssets.AssetNavigator = Navigator;
         PlayerAssets.canScan = true;   // the level starts ready to scan
+        PlayerAssets.AssetUsagePoints.AddRange(new[] { IntegrityTower, ConfidentialityTower, AvailabilityTower });
         CameraRig.pntr = navRoot;
         CameraRig.ZoomTriggers = new[] { new ZoomTrigger { Name = "Towers", Position = new Vector3(0, 0, 10), Radius = 12f, TargetZoom = 10f, Enabled = false } };
     }

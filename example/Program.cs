@@ -1,6 +1,7 @@
 // The example host: does Unity's part for the game's scripts on the stand-in engine. It registers the scenes
 // (GameScenes), loads the first, runs the frame loop and reads typed commands from stdin:
-//   wait S | press KEY | hold KEY S | axis NAME V | tap X Y | click TEXT | type TEXT | drag NAME DX DY | screen | sounds | scene NAME | quit
+//   wait S | press KEY | hold KEY S | axis NAME V | scroll N | tap X Y | click TEXT | type TEXT | drag NAME DX DY |
+//   screen | sounds | where NAME | scene NAME | quit
 // Options: --mobile (mobile platform), --gamepad (a pad connected), --server URL (the stand-in server; default
 // GAME_SERVER_URL or http://127.0.0.1:5080).
 using System;
@@ -50,6 +51,7 @@ public static class Program
             case "press": InputDevice.Press(Key(p[1])); break;
             case "hold": InputDevice.Hold(Key(p[1]), F(p[2])); EngineHost.Run(F(p[2])); break;
             case "axis": InputDevice.SetAxis(p[1], F(p[2])); break;
+            case "scroll": InputDevice.Scroll(F(p[1])); break;
             case "tap": UIHost.Tap(new Vector2(F(p[1]), F(p[2]))); break;
             case "click": if (!UIHost.Click(rest)) Console.WriteLine($"! no visible button '{rest}'"); break;
             case "type": UIHost.Type(rest); break;
@@ -60,11 +62,25 @@ public static class Program
                 foreach (var t in UIHost.ScreenText()) Console.WriteLine(t);
                 Console.WriteLine("--------------");
                 return;
-            case "sounds":   // what the speakers would play: each playing audio source, its clip, volume and pitch
+            case "sounds":   // what the speakers give out: each playing source, its clip, volume through the listener, pitch
                 Console.WriteLine("--- sounds ---");
-                foreach (var a in UnityEngine.Object.FindObjectsOfType<AudioSource>())
-                    if (a.isPlaying) Console.WriteLine($"{a.name}: {(a.lastClipPlayed != null ? a.lastClipPlayed.name : "-")} vol {a.volume:0.00} pitch {a.pitch:0.00}");
+                if (AudioListener.pause) Console.WriteLine("(listener paused: silent)");
+                else foreach (var a in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+                    if (a.isPlaying) Console.WriteLine($"{a.name}: {(a.lastClipPlayed != null ? a.lastClipPlayed.name : "-")} vol {a.volume * AudioListener.volume:0.00} pitch {a.pitch:0.00}");
                 Console.WriteLine("--------------");
+                return;
+            case "where":    // the world's stand-in read-out: position, scale, point on the screen and health
+                foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                {
+                    if (!t.name.Contains(rest)) continue;
+                    bool overlay = t is RectTransform && t.GetComponentInParent<Canvas>() is Canvas c && c.renderMode == RenderMode.ScreenSpaceOverlay;
+                    var scr = overlay || Camera.main == null ? t.position : Camera.main.WorldToScreenPoint(t.position);
+                    string hp = t.GetComponent<DroneHealth>() is DroneHealth d ? $" health {d.GetCurrentHealth():0.#}"
+                        : t.GetComponent<PlayerHitPoint>() is PlayerHitPoint ph ? $" health {ph.CurrentHealth:0.#}"
+                        : t.GetComponent<TowerHitPoint>() is TowerHitPoint th ? $" health {th.CurrentHealth:0.#}"
+                        : t.GetComponent<HitPoint>() is HitPoint h ? $" health {h.CurrentHealth:0.#}" : "";
+                    Console.WriteLine(FormattableString.Invariant($"{t.name}: at {t.position} scale {t.lossyScale} screen ({scr.x:0}, {scr.y:0}){hp}"));
+                }
                 return;
             default: Console.WriteLine($"! unknown command '{p[0]}'"); return;
         }

@@ -171,7 +171,7 @@ public class BomberEnemy : MonoBehaviour
 
             foreach (var target in patrolTargets)
             {
-                if (target.HasAsset)
+                if (target.PlacedAssetObject != null)
                 {
                     // Only horizontal distance counts, because the bomber flies flightHeight above
                     // its targets.
@@ -284,7 +284,7 @@ public class BomberEnemy : MonoBehaviour
             // Unlike detection, this distance is full 3D.
             float distance = Vector3.Distance(explosionCenter, target.transform.position);
             
-            if (distance <= explosionRadius && target.HasAsset)
+            if (distance <= explosionRadius && target.PlacedAssetObject != null)
             {
                 Debug.Log($"Damaged asset at {target.name} with {bombDamage} damage");
             }

@@ -139,8 +139,8 @@ public class Crate : MonoBehaviour
             navigationSystem.OnAssetPickedUp();
         }
         
-        // Throws if called before any OpenCrate, since currentActiveAsset is still null.
-        Debug.Log("Asset picked up: " + currentActiveAsset.name);
+        // The crate's asset is gone after its first pickup (a dropped asset is picked up again).
+        if (currentActiveAsset != null) Debug.Log("Asset picked up: " + currentActiveAsset.name);
     }
     
     public void OnAssetUsedAtTower()

@@ -104,10 +104,10 @@ public partial class GameUISystem : MonoBehaviour
         _winStarCountLbl = Txt("StarCount", cells[2], "0 / 3", 22, FontStyles.Bold, L_Lo, F.Heading,
                                0f, 164f, colW, 44f, TextAlignmentOptions.Center);
 
-        // Cells 3–5: time, tower health and player health points.
+        // Cells 3–5: time points, tower health points, and tower plus player health points (DoWin's subtotal).
         var ptIcons = new[] { Icons?.WinTimeMedal, Icons?.WinShield, Icons?.WinPlayerHeart };
         string[] ptGlyphs = { "🏅", "🛡", "❤" };
-        string[] ptNames  = { "TIME SCORE", "TOWER HEALTH", "PLAYER HEALTH" };
+        string[] ptNames  = { "TIME SCORE", "TOWER HEALTH", "TOWER + PLAYER" };
         var ptLbls = new TextMeshProUGUI[3];
         var ptVals = new TextMeshProUGUI[3];
         for (int i = 0; i < 3; i++)

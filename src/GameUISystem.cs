@@ -373,7 +373,13 @@ public partial class GameUISystem : MonoBehaviour
     {
         yield return null;
         if (!OnboardingOnce || !_obSessionDone) StartCoroutine(RunOnboarding());
-        ShowWeaponSwitchTip();   // its card waits for the tutorial above to finish
+        // The tip is placed once over the player, so it also waits for the camera to come to the player (after a
+        // restart no tutorial runs first); its card waits for the tutorial above to finish.
+        var player = GameObject.FindGameObjectWithTag("Player");
+        yield return new WaitUntil(() => Camera.main == null || player == null ||
+            Vector2.Distance(Camera.main.WorldToScreenPoint(player.transform.position),
+                             new Vector2(Screen.width, Screen.height) * 0.5f) < Screen.height * 0.02f);
+        ShowWeaponSwitchTip();
     }
 
     /// Applies the given line spacing to the main body texts.

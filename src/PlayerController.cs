@@ -11,6 +11,7 @@ using GENX.Controls;
 ///   Shoot   hold the left mouse button off the UI (aim at the cursor; not on mobile), right stick + RT,
 ///           or drag the right on-screen joystick
 ///   Asset   R places (pad A), Z scans (pad A), G drops
+///   Weapon  1 / 2 switch to the first / second weapon (the weapon-switch tip)
 /// </summary>
 public class PlayerController : MonoBehaviour
 {
@@ -31,8 +32,13 @@ public class PlayerController : MonoBehaviour
     public KeyCode DropAssetKey = KeyCode.G;
 
     [Header("Shooting")]
-    [Tooltip("Projectile prefab; it is given a Damage on its root if it has none.")]
+    [Tooltip("First weapon's projectile prefab; it is given a Damage on its root if it has none.")]
     public GameObject ProjectilePrefab;
+    [Tooltip("Second weapon's projectile prefab and damage (key 2).")]
+    public GameObject SecondProjectilePrefab;
+    public float SecondProjectileDamage = 25f;
+    [Tooltip("0 = first weapon, 1 = second")]
+    public int CurrentWeapon;
     [Tooltip("Where shots leave the player. When empty they start MuzzleDistance ahead at MuzzleHeight.")]
     public Transform FirePoint;
     public float MuzzleDistance = 1.2f;
@@ -69,6 +75,9 @@ public class PlayerController : MonoBehaviour
     void Update()
     {
         if (_hitPoint != null && _hitPoint._isDead) return;
+
+        if (Input.GetKeyDown(KeyCode.Alpha1)) CurrentWeapon = 0;
+        if (Input.GetKeyDown(KeyCode.Alpha2)) CurrentWeapon = 1;
 
         Vector3 move = CameraRelative(MoveInput());
         bool jump = Input.GetKeyDown(KeyCode.Space)
@@ -160,18 +169,19 @@ public class PlayerController : MonoBehaviour
         return FirePoint != null ? FirePoint.position : transform.position + Vector3.up * MuzzleHeight + dir * MuzzleDistance;
     }
 
-    /// <summary>Spawns one projectile flying along dir, carrying ProjectileDamage in its Damage.</summary>
+    /// <summary>Spawns one projectile of the current weapon flying along dir, carrying its damage in its Damage.</summary>
     private void Fire(Vector3 dir)
     {
-        if (ProjectilePrefab == null || dir == Vector3.zero) return;
+        GameObject prefab = CurrentWeapon == 1 ? SecondProjectilePrefab : ProjectilePrefab;
+        if (prefab == null || dir == Vector3.zero) return;
         Vector3 origin = MuzzleOrigin(dir);
 
-        GameObject shot = Instantiate(ProjectilePrefab, origin, Quaternion.LookRotation(dir));
+        GameObject shot = Instantiate(prefab, origin, Quaternion.LookRotation(dir));
         shot.SetActive(true);
 
         Damage damage = shot.GetComponent<Damage>();
         if (damage == null) damage = shot.AddComponent<Damage>();
-        damage.DamagePower = ProjectileDamage;
+        damage.DamagePower = CurrentWeapon == 1 ? SecondProjectileDamage : ProjectileDamage;
 
         // Without a collider the shot could not touch anything; a small trigger sphere is enough.
         if (shot.GetComponent<Collider>() == null)

@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 19-23: drones, logic bombs, the Trojan, the bomber, tower and player hit points, game over and restart.
+// Jobs 19-23: drones, logic bombs, the Trojan, tower and player hit points, game over and restart (the bomber, which
+// needs a placed asset, is in WorldTests).
 public class EnemiesTests : GameTest
 {
     static GameObject Spawn(GameObject prefab, Vector3 at) => Object.Instantiate(prefab, at, Quaternion.identity);
@@ -165,32 +166,6 @@ public class EnemiesTests : GameTest
         for (int i = 0; i < 240 && !trojan.activeSelf; i++) EngineHost.Step();
         Assert.True(trojan.activeSelf);
         Assert.Equal(200f, hp.CurrentHealth);
-    }
-
-    [Fact]
-    public void Bomber_wakes_on_a_wave_flies_over_the_usage_points_and_bombs_one_holding_an_asset()
-    {
-        Load();
-        var bomber = GameScenes.Bomber;
-        Do("wait 0.1");
-        Assert.False(bomber.gameObject.activeSelf);
-        var points = new[] { GameScenes.IntegrityTower, GameScenes.ConfidentialityTower, GameScenes.AvailabilityTower };
-        foreach (var p in points) { GameScenes.PlayerAssets.SetNearbyUsagePoint(p); p.HasAsset = true; }
-        PlayerTo(new Vector3(0, 0, -30));
-
-        points[0].OnWaveStarted.Invoke(1);
-        Assert.True(bomber.gameObject.activeSelf);
-        Assert.Single(points, p => Flat(p.transform.position, bomber.transform.position) < 0.01f);
-        Assert.Equal(15f, bomber.transform.position.y, 3);
-        Do("wait 0.1");
-        var reticle = GameObject.Find("Bomber Reticle");
-        Assert.True(reticle.transform.position.y < 5f);
-        Assert.True(Flat(reticle.transform.position, bomber.transform.position) < 0.01f);
-
-        Do("wait 1");
-        Assert.True(reticle.GetComponent<ParticleSystem>().isPlaying);
-        Do("wait 4");
-        Assert.Single(points, p => Body(p).CurrentHealth == 50f);   // the bomb fell on the one under it
     }
 
     [Fact]

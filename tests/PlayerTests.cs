@@ -71,7 +71,7 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void A_click_shoots_toward_the_cursor_and_the_shot_s_Damage_hits_the_target()
+    public void A_click_shoots_the_current_weapon_toward_the_cursor_and_the_shot_s_Damage_hits_the_target()
     {
         Load();
         Do("wait 1");
@@ -83,6 +83,15 @@ public class PlayerTests : GameTest
         Do("wait 0.5");
         Assert.Equal(90f, target.CurrentHealth);
         Assert.Empty(Object.FindObjectsByType<PlayerProjectile>(FindObjectsSortMode.None));   // spent on the hit
+
+        // Key 2 switches to the second weapon's shot and damage, key 1 brings the first back.
+        foreach (var (key, shotName, health) in new[] { ("Alpha2", "PlayerProjectile 2(Clone)", 65f), ("Alpha1", "PlayerProjectile(Clone)", 55f) })
+        {
+            Do($"press {key}", $"tap {F(s.x)} {F(s.y)}");
+            Assert.Equal(shotName, Object.FindObjectsByType<PlayerProjectile>(FindObjectsSortMode.None).Single().name);
+            Do("wait 0.5");
+            Assert.Equal(health, target.CurrentHealth);
+        }
 
         // A click on a HUD button is not a shot.
         GameScenes.AbilityHUD.ShieldButton.gameObject.SetActive(true);
@@ -133,8 +142,7 @@ public class PlayerTests : GameTest
         var rig = GameScenes.CameraRig;
         Do("wait 1");
         Assert.Equal(rig.OrthographicSize, cam.orthographicSize, 2);
-        InputDevice.Scroll(5);                          // 5 notches in: 0.5 x ZoomSpeed 2
-        Do("wait 1");
+        Do("scroll 5", "wait 1");                       // 5 notches in: 0.5 x ZoomSpeed 2
         Assert.Equal(rig.OrthographicSize - 1f, cam.orthographicSize, 1);
         Do("hold Minus 10", "wait 1");
         Assert.Equal(rig.MaxZoom, cam.orthographicSize, 1);
@@ -305,6 +313,8 @@ public class PlayerTests : GameTest
         Load(gamepad: true);
         var gm = GameScenes.TowerManager;
         gm.ShieldCooldown = 20f;
+        foreach (var t in new[] { GameScenes.IntegrityTower, GameScenes.AvailabilityTower })
+            t.OnWaveStarted.RemoveAllListeners();   // no bomber: its bombs on the placed assets would end the run here
         PlaceAt(GameScenes.IntegrityTower, 0);
         PlaceAt(GameScenes.AvailabilityTower, 2);
         Do("press Y", "wait 15.2");

@@ -138,6 +138,7 @@ public class SaveTests : GameTest, IDisposable
         Restart();
         Assert.NotSame(eco, GameScenes.Economy);
         Assert.Equal(5, GameScenes.Economy.Leaves);
+        Assert.True(OnScreen("Leaves: 5"));   // the HUD heard Init's raise
         Assert.Equal(3, GameScenes.Economy.TotalLeaves);
         Assert.Contains(_log, l => l.Contains("Loaded from Economy Save Data"));
     }

@@ -227,6 +227,7 @@ public class UITests : GameTest
                 if (t != null && t.gameObject.activeInHierarchy) { alive++; hp += t.HealthPercent; }
         int towers = alive * 100 + (alive > 0 ? Mathf.RoundToInt(hp / alive * 400) : 0), total = 2 + towers + 100;
         Assert.True(OnScreen("2 pts") && OnScreen("100 pts") && OnScreen($"{towers} pts") && OnScreen("4s"));
+        Assert.True(OnScreen("TOWER + PLAYER") && OnScreen($"{towers + 100} pts"));   // the running subtotal's cell
         Assert.True(OnScreen($"{total:N0}") && OnScreen(total >= 900 ? "3 / 3" : total >= 600 ? "2 / 3" : "1 / 3"));
         if (alive == 0) Assert.True(OnScreen("Barely made it — train harder!"));
         Assert.Equal(wins + 1, LeaderboardManager.Instance.TotalWins);
@@ -283,6 +284,13 @@ public class UITests : GameTest
         Assert.True(OnScreen("WEAPONS") && OnScreen("Switch to first weapon") && OnScreen("Switch to second weapon"));
         Do("wait 5");
         Assert.False(OnScreen("WEAPONS"));
+
+        // After a restart (no tutorial) it shows over the player once the camera has come to the player.
+        Do("click PauseBtn", "click Restart", "wait 1.5");
+        var tip = (RectTransform)Canvas.Find("WeaponSwitchTip");
+        Vector3 head = GameScenes.MainCamera.WorldToScreenPoint(GameScenes.Player.transform.position + Vector3.up * UI.OnboardingHeadOffset);
+        Assert.Equal(head.x, tip.position.x, 25f);
+        Assert.Equal(head.y, tip.position.y, 25f);
     }
 
     [Fact]

@@ -67,13 +67,15 @@ public class WorldTests : GameTest
     }
 
     // Clears every wave the placement brings: drones at once while the wave's idle logic bombs keep it open, the rest
-    // once it has spawned. Returns whether the Trojan came.
+    // once it has spawned; the bomber, which nothing shoots down, is sent off as it comes. Returns whether the Trojan
+    // came.
     bool ClearWaves()
     {
         bool trojan = false;
         for (int t = 0; t < 600 && Ac._waveInProgress && !OnScreen("Kingdom Defended!"); t++)
         {
             Do("wait 0.25");
+            GameScenes.Bomber.gameObject.SetActive(false);
             trojan |= GameScenes.Trojan.activeSelf;
             if (Time.time - _waveStart > 13f) KillEnemies();
             else if (WaveBombAlive) KillEnemies(false);
@@ -94,6 +96,7 @@ public class WorldTests : GameTest
         Assert.False(OnScreen("Press Z to scan for assets"));
         Assert.True(GameScenes.Sonar.secondaryFX.emission.enabled);
         Assert.InRange(GameScenes.Sonar.transform.localScale.x, 0.1f, 2f);   // the pulse grows from the player
+        Assert.Equal("Sonar Ping", GameScenes.Sonar.GetComponent<AudioSource>().lastClipPlayed.name);
         Do("wait 1.2");
         Assert.True(arrow.gameObject.activeSelf);
         Assert.Same(GameScenes.CrateOpen.transform, GameScenes.Navigator.currentTarget);
@@ -147,7 +150,9 @@ public class WorldTests : GameTest
         Assert.False(Ac.IsCarryingAsset);
         var dropped = Object.FindObjectsOfType<Assets>().Single();
         Assert.Equal(0, dropped.AssetIndex);
-        Do("press K", "wait 0.5", "click Continue");   // the player stands in its reach
+        Do("press K", "wait 0.5");   // the player stands in its reach
+        Assert.True(OnScreen("Continue") && OnScreen("Crown"));
+        Do("click Continue");
         Assert.True(dropped == null);
         Assert.True(Ac.IsCarryingAsset);
 
@@ -180,6 +185,9 @@ public class WorldTests : GameTest
         Assert.True(OnScreen("Cannot scan during enemy wave!"));
         Do("wait 2.8");
         Assert.True(OnScreen("Wave 1 Started!"));
+        var music = GameScenes.Sound.musicPlayer;
+        Do("wait 1");
+        Assert.Equal(1.25f, music.pitch, 2);   // the music rises during the wave
         for (int i = 0; i < 48; i++)   // 12 s: the wave spawns; its drones are shot down, the logic bombs idle
         {
             Do("wait 0.25");
@@ -203,6 +211,33 @@ public class WorldTests : GameTest
         Assert.True(OnScreen("Wave 1 Cleared!"));
         Assert.True(OnScreen("Press Z to scan for assets"));
         Assert.True(Ac.canScan);
+        Do("wait 1");
+        Assert.Equal(1f, music.pitch, 2);
+    }
+
+    [Fact]
+    public void TheBomberWakesWithTheWaveOverTheSceneTowersAndBombsTheOneHoldingAPlacedAsset()
+    {
+        LoadLevel();
+        var log = new System.Collections.Generic.List<string>();
+        Application.LogCallback onLog = (text, stack, type) => log.Add(text);
+        Application.logMessageReceived += onLog;
+        try
+        {
+            FetchAsset();
+            var tower = GameScenes.IntegrityTower;   // the first asset is an Integrity one
+            Place(tower);
+            Do("wait 3");
+            Assert.True(GameScenes.Bomber.gameObject.activeSelf);
+            for (int t = 0; t < 240 && !log.Any(l => l.StartsWith("Bomb dropped at")); t++)
+            {
+                Do("wait 0.25");
+                KillEnemies();
+            }
+            Assert.Contains("Bomb dropped at: " + tower.transform.position, log);
+            Assert.DoesNotContain(log, l => l.StartsWith("Bomb dropped at") && !l.EndsWith(tower.transform.position.ToString()));
+        }
+        finally { Application.logMessageReceived -= onLog; }
     }
 
     [Fact]

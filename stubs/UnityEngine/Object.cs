@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object (Unity engine): identity, fake null, Destroy, DontDestroyOnLoad, Instantiate and FindObject(s).
+// Stand-in for UnityEngine.Object (Unity engine): identity, fake null (a destroyed object's name throws), Destroy, DontDestroyOnLoad, Instantiate and FindObject(s).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,6 +9,11 @@ namespace UnityEngine
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
     public enum FindObjectsSortMode { None = 0, InstanceID = 1 }
     public enum FindObjectsInactive { Exclude = 0, Include = 1 }
+
+    public class MissingReferenceException : SystemException
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
 
     public class Object
     {
@@ -21,7 +26,11 @@ namespace UnityEngine
 
         public string name
         {
-            get => this is Component c && !ReferenceEquals(c.m_GameObject, null) ? c.m_GameObject.m_Name : m_Name;
+            get
+            {
+                if (m_Destroyed) throw new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.");
+                return this is Component c && !ReferenceEquals(c.m_GameObject, null) ? c.m_GameObject.m_Name : m_Name;
+            }
             set { if (this is Component c && !ReferenceEquals(c.m_GameObject, null)) c.m_GameObject.m_Name = value ?? ""; else m_Name = value ?? ""; }
         }
 
