@@ -1,9 +1,10 @@
 // World area of the game scene: the TowerGameManager and the three towers (usage points with their hit points,
 // shields, cloaks and effects), the crate with its opener, spawn patches and boundary mesh, the twelve pooled pickups
 // and the ItemDatabase they index, the navigation arrow and the sonar sphere with its ping; it hands the player's
-// AssetController its world references and the three towers. The towers stand north of the player's start, each facing away from the others (its waves
-// come on the arc ahead of it, out of the logic bombs' reach of the other towers); the crate sits on one of two small
-// ground patches 54 m apart west and east (it moves at least 50 m after each placement, so it alternates).
+// AssetController its world references and the three towers. The towers stand north of the player's start, each
+// facing away from the others (its waves come on the arc ahead of it, out of the logic bombs' reach of the other
+// towers); the crate sits on one of two small ground patches 54 m apart west and east (it moves at least 50 m after
+// each placement, so it alternates).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -172,7 +172,8 @@ public class PlayerController : MonoBehaviour
     /// <summary>Spawns one projectile of the current weapon flying along dir, carrying its damage in its Damage.</summary>
     private void Fire(Vector3 dir)
     {
-        GameObject prefab = CurrentWeapon == 1 ? SecondProjectilePrefab : ProjectilePrefab;
+        bool second = CurrentWeapon == 1;
+        GameObject prefab = second ? SecondProjectilePrefab : ProjectilePrefab;
         if (prefab == null || dir == Vector3.zero) return;
         Vector3 origin = MuzzleOrigin(dir);
 
@@ -181,7 +182,7 @@ public class PlayerController : MonoBehaviour
 
         Damage damage = shot.GetComponent<Damage>();
         if (damage == null) damage = shot.AddComponent<Damage>();
-        damage.DamagePower = CurrentWeapon == 1 ? SecondProjectileDamage : ProjectileDamage;
+        damage.DamagePower = second ? SecondProjectileDamage : ProjectileDamage;
 
         // Without a collider the shot could not touch anything; a small trigger sphere is enough.
         if (shot.GetComponent<Collider>() == null)
