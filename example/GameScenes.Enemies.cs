@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public static partial class GameScenes
 {
     public const int EnemyLayer = 8;   // the project's "Enemy" layer: the logic bombs hear each other's alerts on it
-    public static GameObject DronePrefab, LogicBombPrefab, EnemyShotPrefab, BombPrefab, Trojan;
+    public static GameObject DronePrefab, LogicBombPrefab, EnemyShotPrefab, Trojan;
     public static EpicToonFX.ETFXFireProjectile EnemyLauncher;
     public static BomberEnemy Bomber;
     public static GameOverManager GameOver;
@@ -93,22 +93,14 @@ public static partial class GameScenes
         foreach (var p in points) p.TrojanEnemy = Trojan;
 
         // Bomber: hides itself at Start; each usage point's wave start calls ActivateBomber (the inspector's
-        // OnWaveStarted wiring). Its reticle is a separate object kept on the ground under it.
+        // OnWaveStarted wiring). Its reticle is a separate object kept on the ground under it. No bomb prefab: the
+        // bomber deals its own damage to the usage points holding an asset.
         var reticle = new GameObject("Bomber Reticle");
         var reticlePs = reticle.AddComponent<ParticleSystem>();
-        BombPrefab = EngineHost.Prefab(new GameObject("Bomb"));
-        var blast = BombPrefab.AddComponent<SphereCollider>();   // the blast: it reaches a tower within the bomber's 3 m check
-        blast.isTrigger = true;
-        blast.radius = 3f;
-        BombPrefab.AddComponent<Rigidbody>();
-        BombPrefab.AddComponent<Damage>().DamagePower = 50f;
-        BombPrefab.AddComponent<DestroyByTime>().TimeToDestroy = 3f;
-        EnemyBody(BombPrefab, Color.black);
         var bomberGo = new GameObject("Bomber");
         EnemyBody(bomberGo, new Color(0.3f, 0.3f, 0.35f));
         Bomber = bomberGo.AddComponent<BomberEnemy>();
         SetSerialized(Bomber, "reticleParticleSystem", reticlePs);
-        SetSerialized(Bomber, "bombPrefab", BombPrefab);
         SetSerialized(Bomber, "bombDropPoint", Child("BombDropPoint", bomberGo.transform, new Vector3(0, -1f, 0)).transform);
         SetSerialized(Bomber, "assetController", PlayerAssets);
         foreach (var p in points) p.OnWaveStarted.AddListener(_ => Bomber.ActivateBomber());

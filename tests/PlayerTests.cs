@@ -313,8 +313,6 @@ public class PlayerTests : GameTest
         Load(gamepad: true);
         var gm = GameScenes.TowerManager;
         gm.ShieldCooldown = 20f;
-        foreach (var t in new[] { GameScenes.IntegrityTower, GameScenes.AvailabilityTower })
-            t.OnWaveStarted.RemoveAllListeners();   // no bomber: its bombs on the placed assets would end the run here
         PlaceAt(GameScenes.IntegrityTower, 0);
         PlaceAt(GameScenes.AvailabilityTower, 2);
         Do("press Y", "wait 15.2");

@@ -67,15 +67,13 @@ public class WorldTests : GameTest
     }
 
     // Clears every wave the placement brings: drones at once while the wave's idle logic bombs keep it open, the rest
-    // once it has spawned; the bomber, which nothing shoots down, is sent off as it comes. Returns whether the Trojan
-    // came.
+    // once it has spawned. Returns whether the Trojan came.
     bool ClearWaves()
     {
         bool trojan = false;
         for (int t = 0; t < 600 && Ac._waveInProgress && !OnScreen("Kingdom Defended!"); t++)
         {
             Do("wait 0.25");
-            GameScenes.Bomber.gameObject.SetActive(false);
             trojan |= GameScenes.Trojan.activeSelf;
             if (Time.time - _waveStart > 13f) KillEnemies();
             else if (WaveBombAlive) KillEnemies(false);
@@ -236,6 +234,9 @@ public class WorldTests : GameTest
             }
             Assert.Contains("Bomb dropped at: " + tower.transform.position, log);
             Assert.DoesNotContain(log, l => l.StartsWith("Bomb dropped at") && !l.EndsWith(tower.transform.position.ToString()));
+            Assert.Contains($"Damaged asset at {tower.name} with 50 damage", log);
+            Assert.DoesNotContain(log, l => l.StartsWith("Damaged asset at") && !l.Contains(tower.name));
+            Assert.Equal(100f, tower.hitPoint.CurrentHealth);
         }
         finally { Application.logMessageReceived -= onLog; }
     }
