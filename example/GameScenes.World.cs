@@ -57,7 +57,7 @@ public static partial class GameScenes
             {
                 ItemName = key, ItemId = i, AssetClass = type, ItemImage = BlankSprite(key),
                 ItemPrefab = model, DropPrefab = EngineHost.Prefab(Pickup(key + " Pickup", i, title)),
-                Description = title, IsQuestItem = false, MaxDurability = 100f, PrimaryValue = 10f,
+                Description = title, MaxDurability = 100f, PrimaryValue = 10f,
             });
         }
 

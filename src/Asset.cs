@@ -11,7 +11,7 @@ public class Asset : BaseItem
     public float MaxDurability = 100f;
 
     [Tooltip("Is this a quest item that cannot be dropped?")]
-    public bool IsQuestItem = true;
+    public bool IsQuestItem = false;
     [Tooltip("Required level to use this item.")]
     public int RequiredLevel = 1;
 

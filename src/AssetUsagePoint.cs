@@ -181,7 +181,8 @@ public class AssetUsagePoint : MonoBehaviour
                 ShowUsageUI(false);
                 MobileInteractionButton.Hide();
                 _playerAssetController.ClearNearbyUsagePoint();
-                _playerAssetController = null;
+                // A placement already under way still reaches PlaceAsset, which needs the controller.
+                if (!_playerAssetController.PlayerIsUsingAsset()) _playerAssetController = null;
             }
         }
     }
@@ -200,8 +201,9 @@ public class AssetUsagePoint : MonoBehaviour
         // trigger, while the wave chain still has to notify this controller when it finishes.
         _assetControllerForWave = _playerAssetController;
 
-        // Assumes the player is in range: _playerAssetController is dereferenced without a null
-        // check throughout this method.
+        // Assumes the player is in range, or left it during the placement delay (OnTriggerExit then
+        // keeps the controller): _playerAssetController is dereferenced without a null check
+        // throughout this method.
         _playerAssetController.hasTAsset = false;
 
         // Store asset info

@@ -44,6 +44,7 @@ public class CrateOpener : MonoBehaviour
     private bool isAnimating = false;
     private Vector3 originalPosition;
     private Vector3 originalLidPosition;
+    private Quaternion originalLidRotation;
     public bool playerInRange = false;
     private GameObject spawnedReward;
 
@@ -58,6 +59,7 @@ public class CrateOpener : MonoBehaviour
         if (lid != null)
         {
             originalLidPosition = lid.localPosition;
+            originalLidRotation = lid.localRotation;
         }
         
         if (interactionText != null)
@@ -101,15 +103,15 @@ public class CrateOpener : MonoBehaviour
                     if (Input.GetKeyDown(interactionKey))
                     {
                         OpenCrate();
+                        return;
                     }
                 }
 
                 if (!MobileInteractionButton.IsActive && GamepadInput.InteractDown())
                 {
                     OpenCrate();
-                    // Returning here matters when the key and the gamepad fire on the same frame;
-                    // without it the rest of the frame would run after OpenCrate had already set
-                    // isAnimating.
+                    // Both branches return, so a key and a pad press on the same frame open the
+                    // crate once; the rest of the frame never runs after OpenCrate set isAnimating.
                     return;
                 }
             }
@@ -211,9 +213,8 @@ public class CrateOpener : MonoBehaviour
     
     void PopLid()
     {
-        // Without a lid the sequence stops here, so no reward is granted, FinishOpening never
-        // runs, and isAnimating stays true.
-        if (lid == null) return;
+        // Without a lid there is nothing to pop: the reward is granted and the opening finishes.
+        if (lid == null) { SpawnReward(); FinishOpening(); return; }
         
         Vector3 popPosition = lid.position + Vector3.up * lidPopForce + new Vector3(
             Random.Range(-0.5f, 0.5f),
@@ -261,7 +262,8 @@ public class CrateOpener : MonoBehaviour
         isAnimating = false;
         
         // The half-second wait lets the lid fade finish before the crate object is disabled. The
-        // lid is then reactivated and moved back so the crate looks closed if it is shown again.
+        // lid is then reactivated, moved and turned back and made opaque again so the crate looks
+        // closed if it is shown again.
         LeanTween.delayedCall(0.5f, () =>
         {
             if (lid != null)
@@ -270,19 +272,23 @@ public class CrateOpener : MonoBehaviour
             }
 
             gameObject.SetActive(false);
+            if (lid == null) return;
             lid.gameObject.SetActive(true);
             lid.localPosition = originalLidPosition;
+            lid.localRotation = originalLidRotation;
+            if (lid.GetComponent<Renderer>() != null) LeanTween.alpha(lid.gameObject, 1f, 0f);
         });
     }
     
     /// <summary>
-    /// Clears only the state flags; the lid position and the crate's active state are restored in
-    /// FinishOpening.
+    /// Clears only the state flags, the player's range included so the prompt shows again; the lid
+    /// and the crate's active state are restored in FinishOpening.
     /// </summary>
     public void ResetOpener()
     {
         isOpen = false;
         isAnimating = false;
+        playerInRange = false;
     }
     
     void OnDrawGizmosSelected()

@@ -168,6 +168,8 @@ public class DroneHealth : MonoBehaviour
             }
         }
         
+        // A hit during a flash replaces the copies of the previous hit, so those are freed first.
+        if (isFlashing) foreach (var m in droneRenderer.sharedMaterials) Destroy(m);
         droneRenderer.materials = flashMaterials;
         // A hit during a flash restarts the timer, which lengthens the current flash instead of
         // queueing another.
@@ -182,6 +184,8 @@ public class DroneHealth : MonoBehaviour
     {
         if (droneRenderer != null && originalMaterials != null)
         {
+            // The flash copies are freed as the originals come back.
+            foreach (var m in droneRenderer.sharedMaterials) Destroy(m);
             droneRenderer.materials = originalMaterials;
         }
     }
@@ -268,12 +272,15 @@ public class DroneHealth : MonoBehaviour
         // A filled image lets fillAmount (0..1) shorten the bar from one side without resizing it.
         healthBarFill.type = Image.Type.Filled;
         healthBarFill.fillMethod = Image.FillMethod.Horizontal;
+        // Filled mode needs a sprite; without one the image draws whole whatever its fillAmount.
+        healthBarFill.sprite = Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, Texture2D.whiteTexture.width, Texture2D.whiteTexture.height), new Vector2(0.5f, 0.5f));
         
         RectTransform fillRect = fillObj.GetComponent<RectTransform>();
         fillRect.anchorMin = Vector2.zero;
         fillRect.anchorMax = Vector2.one;
-        fillRect.offsetMin = new Vector2(2f, 2f);
-        fillRect.offsetMax = new Vector2(-2f, -2f);
+        // Insets in world units, like the 2 by 0.3 canvas.
+        fillRect.offsetMin = new Vector2(0.02f, 0.02f);
+        fillRect.offsetMax = new Vector2(-0.02f, -0.02f);
     }
     
     /// <summary>

@@ -83,7 +83,7 @@ public class KamikazeFlocker : MonoBehaviour
             nextTargetUpdateTime = Time.time + targetUpdateInterval;
         }
 
-        // With nothing in range the flocker stands still, whatever its state.
+        // With no target the flocker stands still, whatever its state.
         if (currentTarget == null) return;
 
         // ✅ 修正：所有距離計算都忽略 Y 軸
@@ -201,7 +201,7 @@ public class KamikazeFlocker : MonoBehaviour
             foreach (GameObject tower in towers)
             {
                 float dist = Vector3.Distance(transform.position, tower.transform.position);
-                if (dist <= detectionRange && dist < bestDist)
+                if (dist <= detectionRange && dist < bestDist && (bestTarget == null || bestTarget.CompareTag("Tower")))
                 {
                     bestTarget = tower.transform;
                     bestDist = dist;
@@ -209,6 +209,9 @@ public class KamikazeFlocker : MonoBehaviour
             }
         }
 
+        // A chasing flocker with nothing in its own range keeps the target it chases, such as one
+        // an alert gave it from farther away.
+        if (bestTarget == null && currentState == EnemyState.Chasing) return;
         currentTarget = bestTarget;
         if (currentTarget != null)
             currentTargetRadius = GetTargetRadius(currentTarget.gameObject);

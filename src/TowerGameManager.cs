@@ -338,6 +338,7 @@ UnregisterListeners();
         // Reset visuals
         SetShieldObjects(false);
         SetCloakObjects(false);
+        SetRenderersVisible(true);
         SetAvailabilityObjects(false);
 
         // Reset ability buttons
@@ -560,8 +561,8 @@ UnregisterListeners();
         OnCloakActivated?.Invoke();
         SetCloakObjects(true);
         // The renderers are hidden in addition to the cloak objects and are re-enabled when the
-        // window ends. Any renderer in the list is forced visible at that point, whatever its
-        // state was before.
+        // window ends or ResetState runs. Any renderer in the list is forced visible at that point,
+        // whatever its state was before.
         SetRenderersVisible(false);
 
         Debug.Log($"[GameManager] Cloak ACTIVE for {_cloakDuration:F1}s");

@@ -54,6 +54,7 @@ public class EnemiesTests : GameTest
         var body = drone.GetComponent<MeshRenderer>();
         var fill = drone.transform.Find("HealthBarCanvas/Fill").GetComponent<Image>();
         Color before = body.sharedMaterial.color;
+        Assert.True(fill.rectTransform.rect.width > 1.9f && fill.rectTransform.rect.height > 0.2f);   // inside the 2 x 0.3 bar
 
         ShotAt(drone.transform.position, 50);
         EngineHost.Run(2 / 60f);
@@ -103,19 +104,21 @@ public class EnemiesTests : GameTest
         Do("wait 0.6");
         Assert.All(bombs, b => Assert.Equal(KamikazeFlocker.EnemyState.Chasing, b.currentState));   // woken by its alert
         Do("wait 3");
-        Assert.Single(bombs, b => b == null);   // the spotter reached the player; the others hold until it is in range
-        Assert.Equal(95f, GameScenes.PlayerHealth.CurrentHealth);
-        Assert.True(OnScreen("Logic Bomb"));
-        PlayerTo(GameScenes.CrateWest + new Vector3(6f, 0, 0));
-        Do("wait 3");
-        Assert.All(bombs, b => Assert.True(b == null));
+        Assert.All(bombs, b => Assert.True(b == null));   // the woken ones chase from beyond their own range too
         Assert.Equal(80f, GameScenes.PlayerHealth.CurrentHealth);   // 4 x 5
+        Assert.True(OnScreen("Logic Bomb"));
 
         // A tower takes 20; with the Shield up the bomb goes for the shield, which breaks, and the tower is spared.
         PlayerTo(new Vector3(0, 0, -30));
         Spawn(GameScenes.LogicBombPrefab, new Vector3(14, 0.5f, 8));
         Do("wait 3");
         Assert.Equal(80f, Body(GameScenes.AvailabilityTower).CurrentHealth);
+        PlayerTo(new Vector3(14, 0, 0));   // the player in range too, though farther than the tower: the player comes first
+        Spawn(GameScenes.LogicBombPrefab, new Vector3(14, 0.5f, 7));
+        Do("wait 3");
+        Assert.Equal(75f, GameScenes.PlayerHealth.CurrentHealth);
+        Assert.Equal(80f, Body(GameScenes.AvailabilityTower).CurrentHealth);
+        PlayerTo(new Vector3(0, 0, -30));
         GameScenes.IntegrityTower.OnAssetPlaced.Invoke(GameScenes.ItemDb.Assets[0]);
         GameScenes.TowerManager.ActivateShieldAbility();
         var shield = GameScenes.IntegrityTower.shield;
@@ -124,7 +127,7 @@ public class EnemiesTests : GameTest
         Do("wait 3");
         Assert.False(shield.activeSelf);
         Assert.Equal(100f, Body(GameScenes.IntegrityTower).CurrentHealth);
-        Assert.Equal(80f, GameScenes.PlayerHealth.CurrentHealth);
+        Assert.Equal(75f, GameScenes.PlayerHealth.CurrentHealth);
     }
 
     [Fact]

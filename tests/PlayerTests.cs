@@ -254,6 +254,8 @@ public class PlayerTests : GameTest
         Do("click Availability (B)");
         Assert.True(gm.IsAvailabilityActive);
         Assert.True(OnScreen("Availability: ACTIVE (15s)"));
+        gm.ResetState();                                // a reset during the Cloak shows the towers again
+        Assert.True(GameScenes.ConfidentialityTower.hitPoint.GetComponent<Renderer>().enabled);
     }
 
     [Fact]

@@ -159,7 +159,7 @@ public class WorldTests : GameTest
         WalkTo(InFront(tower));
         Assert.True(OnScreen("Press R to place the asset"));
         Assert.True(OnScreen("Shield: Locked"));
-        Do("press R", "wait 0.5");
+        Do("press R", "hold S 0.5");   // walking off while the asset goes down still places it
         Assert.False(Ac.IsCarryingAsset);
         Assert.Equal(1, Ac.towersBuilt);
         Assert.True(GameScenes.AbilityHUD.enabled);
