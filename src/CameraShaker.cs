@@ -263,8 +263,9 @@ public class CameraShaker : MonoBehaviour
             yield return null;
         }
 
-        // Brief settle to zero using damped interpolation
-        yield return StartCoroutine(SettleRoutine(0.04f));
+        // Brief settle to zero using damped interpolation; run inside this routine, so stopping it
+        // stops the settle too
+        yield return SettleRoutine(0.04f);
 
         // The settle has already lerped from the last shaken offset to zero over 0.04 s before
         // this final reset.

@@ -193,7 +193,12 @@ public class SonarEffect3D : MonoBehaviour
 
     void OnDestroy()
     {
-        // Clean up material references
+        // Destroy the highlight copies that renderer.materials made, then clear the references
+        foreach (var mat in highlightMaterials)
+        {
+            if (mat != null)
+                Destroy(mat);
+        }
         highlightMaterials.Clear();
     }
 
@@ -209,6 +214,8 @@ public class SonarEffect3D : MonoBehaviour
                 highlightMaterials.Add(mat);
             }
         }
+
+        UpdateMaterialProperties();
     }
 
     void OnDrawGizmosSelected()

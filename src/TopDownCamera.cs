@@ -137,6 +137,7 @@ public class TopDownCamera : MonoBehaviour
     private float _obstructionCheckTimer = 0f;
     private bool _isAutoRotating = false;
     private int _rotationAttempts = 0;
+    private float _autoRotationStartAngle = 0f;
     private float _lastManualInputTime = 0f;
     private bool _isInZoomTrigger = false;
     private float _triggerZoomTarget = 0f;
@@ -277,13 +278,11 @@ public class TopDownCamera : MonoBehaviour
             Touch t0 = Input.GetTouch(0);
             Touch t1 = Input.GetTouch(1);
 
-            // When either finger of a two-finger touch is in a guard zone, the method returns
-            // here. That skips dynamic zoom, obstruction checks and cardinal snapping for the
-            // whole frame, not just the pinch.
+            // When either finger of a two-finger touch is in a guard zone, only the pinch is
+            // skipped; dynamic zoom, obstruction checks and cardinal snapping below still run.
             if (IsTouchOnJoystick(t0.position) || IsTouchOnJoystick(t1.position))
             {
-                // Fingers on joystick — skip the rest of this frame's input handling
-                return;
+                // Fingers on joystick — no pinch zoom this frame
             }
             else
             {
@@ -430,6 +429,7 @@ public class TopDownCamera : MonoBehaviour
             _rotationAttempts < MaxRotationAttempts && !_isAutoRotating)
         {
             _isAutoRotating = true;
+            _autoRotationStartAngle = _targetRotationAngle;
             string direction = AutoRotationDirection > 0 ? "clockwise (E)" : "counter-clockwise (Q)";
             Debug.Log($"[Camera] Starting auto-rotation {direction} - Attempt {_rotationAttempts + 1}/{MaxRotationAttempts}");
         }
@@ -440,7 +440,7 @@ public class TopDownCamera : MonoBehaviour
             _targetRotationAngle += AutoRotationDirection * AutoRotationSpeed * Time.deltaTime;
 
             // Check if we've rotated 90 degrees (one full attempt)
-            if (Mathf.Abs(_targetRotationAngle - _currentRotationAngle) >= 85f)
+            if (Mathf.Abs(_targetRotationAngle - _autoRotationStartAngle) >= 85f)
             {
                 _rotationAttempts++;
 
@@ -659,9 +659,10 @@ public class TopDownCamera : MonoBehaviour
     /// </summary>
     public void SetOrthographicSize(float size)
     {
-        // OrthographicSize is only read in Start and OnValidate. The per-frame zoom comes from
-        // _currentZoom and _targetZoom, which this does not change.
+        // The per-frame zoom comes from _currentZoom and _targetZoom, so both are set, and the base
+        // zoom too, so the size holds when a zoom trigger lets go.
         OrthographicSize = size;
+        _currentZoom = _targetZoom = _baseZoom = size;
         if (_camera != null)
         {
             _camera.orthographicSize = size;
@@ -686,6 +687,7 @@ public class TopDownCamera : MonoBehaviour
             // This starts a rotation even when the player is not obstructed. HandleAutoRotation
             // only runs when avoidance is enabled and no manual input came in the last 0.5 s.
             _isAutoRotating = true;
+            _autoRotationStartAngle = _targetRotationAngle;
             _rotationAttempts = 0;
         }
     }

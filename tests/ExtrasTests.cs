@@ -199,6 +199,13 @@ public class ExtrasTests : GameTest
         var highlight = beacon.GetComponent<MeshRenderer>().materials[0];
         Assert.Equal(20f, highlight.GetFloat("_MaxDistance"));
         Assert.Equal((Vector4)GameScenes.Player.transform.position, highlight.GetVector("_SonarOrigin"));
+        var added = new GameObject("Added Prop").AddComponent<MeshRenderer>();   // registered after Start
+        added.sharedMaterial = new Material(Shader.Find("Custom/SonarObjectHighlight"));
+        Object.FindObjectOfType<SonarEffect3D>().AddObjectToHighlight(added);
+        Do("wait 0.1");
+        Assert.Equal(highlight.GetColor("_SonarColor"), added.materials[0].GetColor("_SonarColor"));
+        Assert.Equal(2f, added.materials[0].GetFloat("_HighlightIntensity"));
+        Assert.Equal(0.5f, added.materials[0].GetFloat("_HighlightWidth"));
         Do("wait 6");     // DestroyByTime after 6 s
         Assert.Null(GameObject.Find("Leaf Pickup(Clone)"));
 

@@ -157,6 +157,24 @@ public class PlayerTests : GameTest
         Assert.Equal(12f, cam.orthographicSize, 1);
         Do("hold A 1", "wait 1");
         Assert.Equal(rig.MinZoom, cam.orthographicSize, 1);
+
+        // A size set from code stays.
+        rig.SetOrthographicSize(6f);
+        Do("wait 1");
+        Assert.Equal(6f, cam.orthographicSize, 2);
+    }
+
+    [Fact]
+    public void On_mobile_thumbs_on_both_sticks_leave_the_zoom_trigger_working()
+    {
+        Load(mobile: true);
+        var rig = GameScenes.CameraRig;
+        rig.ZoomTriggers = new[] { new ZoomTrigger { Name = "Tower", Position = P.position, Radius = 5, TargetZoom = 12, UseSmoothFalloff = false } };
+        Vector2 Centre(Joystick j) => RectTransformUtility.WorldToScreenPoint(null, j.transform.position);
+        InputDevice.SetTouches(new Touch { fingerId = 0, position = Centre(GameScenes.LeftJoystick), phase = TouchPhase.Began },
+                               new Touch { fingerId = 1, position = Centre(GameScenes.RightJoystick), phase = TouchPhase.Began });
+        Do("wait 1");
+        Assert.Equal(12f, GameScenes.MainCamera.orthographicSize, 1);
     }
 
     [Fact]
@@ -173,6 +191,17 @@ public class PlayerTests : GameTest
         Do("wait 4");
         Assert.InRange(Orbit, -170f, -100f);            // AutoRotationDirection 1: clockwise, as E, until clear
         Assert.False(GameScenes.CameraRig.IsPlayerObstructed());
+
+        // Hidden from every side (a roof): an attempt ends after a quarter turn and the camera waits there.
+        Load();
+        GameScenes.CameraRig.ObstructionDelayTime = 2f;
+        Do("wait 2");
+        var roof = new GameObject("Roof");
+        roof.transform.position = P.position + Vector3.up * 4f;
+        roof.AddComponent<BoxCollider>().size = new Vector3(12, 1, 12);
+        Do("wait 5.5");                                 // 2 s delay, a quarter turn at 45 degrees/s, then waiting
+        Assert.True(GameScenes.CameraRig.IsPlayerObstructed());
+        Assert.Equal(-90f, Orbit, 0);
     }
 
     [Fact]
