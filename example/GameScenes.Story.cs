@@ -72,7 +72,12 @@ public static partial class GameScenes
         var pictures = new List<BriefingManager.missionIllustrationsLocal.localIllustration>();
         for (int i = 0; i < 3; i++)
             pictures.Add(new BriefingManager.missionIllustrationsLocal.localIllustration { stepID = i, illustration = BlankSprite("Briefing Picture " + i) });
-        manager.missionLocalIllustrations = new List<BriefingManager.missionIllustrationsLocal> { new BriefingManager.missionIllustrationsLocal { localIllustrations = pictures } };
+        var mission2Picture = new BriefingManager.missionIllustrationsLocal.localIllustration { stepID = 0, illustration = BlankSprite("Mission 2 Briefing Picture 0") };
+        manager.missionLocalIllustrations = new List<BriefingManager.missionIllustrationsLocal>   // one slot per mission of the JSON
+        {
+            new BriefingManager.missionIllustrationsLocal { localIllustrations = pictures },
+            new BriefingManager.missionIllustrationsLocal { localIllustrations = new List<BriefingManager.missionIllustrationsLocal.localIllustration> { mission2Picture } },
+        };
         manager.speakers = new List<SpeakerData> { StoryCommander, StoryAnalyst };
 
         var controller = managerGo.AddComponent<BriefingController>();

@@ -84,6 +84,8 @@ public class BriefingController : MonoBehaviour, ISoundRequest
     public void PrepareMissionBrief(int missionID)
     {
         print("Preparing briefing...");
+        // Steps left from an earlier briefing (skipped midway, or prepared but not started) are dropped.
+        briefingSteps.Clear();
         // The mission index passed in is 0-based, while briefing data is looked up 1-based.
         mission = briefingManager.GetMissionBriefings(missionID + 1); //tutorial is 0, but numbers start at 1
 
@@ -124,11 +126,11 @@ public class BriefingController : MonoBehaviour, ISoundRequest
     {
         print("starting briefing...");
         // Requires a prior successful PrepareMissionBrief: an empty mission list throws here. The
-        // image lookup also uses the indexer, so it throws if the first sequenceId is not in the
-        // cache.
+        // image lookup also uses the indexer, so it throws if the first step's mission and
+        // sequenceId are not in the cache.
         EnterSpeaker(mission[0].speakerId);
         currentVoiceStep = 0;
-        dialogSubjectImage.sprite = briefingManager.m_imageCache[mission[0].sequenceId];
+        dialogSubjectImage.sprite = briefingManager.m_imageCache[(mission[0].missionId, mission[0].sequenceId)];
         DisplayNextBrief();
     }
 
@@ -182,7 +184,7 @@ public class BriefingController : MonoBehaviour, ISoundRequest
                 }
                 else
                 {
-                    if (briefingManager.m_imageCache.TryGetValue(briefingSteps[0].stepID, out Sprite _imgFetch) && _imgFetch != null)
+                    if (briefingManager.m_imageCache.TryGetValue((mission[0].missionId, briefingSteps[0].stepID), out Sprite _imgFetch) && _imgFetch != null)
                     {
                         dialogSubjectImage.sprite = _imgFetch; // fetch new image
                     }

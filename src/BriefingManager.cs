@@ -43,7 +43,7 @@ public class BriefingManager : MonoBehaviour
 
 
     private Dictionary<int, List<BriefingStep>> m_briefingsByMission = new Dictionary<int, List<BriefingStep>>();
-    internal Dictionary<int, Sprite> m_imageCache = new Dictionary<int, Sprite>();
+    internal Dictionary<(int, int), Sprite> m_imageCache = new Dictionary<(int, int), Sprite>();
 
     [System.Serializable]
     private class AppsScriptResponse
@@ -79,8 +79,7 @@ public class BriefingManager : MonoBehaviour
         m_lastCacheRefreshTime = Time.time;
         m_imageCache.Clear();
         
-        // Defaults to 1 when nothing is stored, which makes ProcessBriefings start at the first
-        // row.
+        // Defaults to 1 when nothing is stored.
         LastMissionID = PlayerPrefs.GetInt("LastMissionID", 1);
         
         LoadBriefings();
@@ -159,9 +158,10 @@ public class BriefingManager : MonoBehaviour
     public void RefreshBriefings()
     {
         // Emptying the step list makes the cache check fail, forcing a fresh load regardless of
-        // age.
+        // age; emptying the image cache makes the images download again.
         m_allBriefingSteps.Clear();
         m_briefingsByMission.Clear();
+        m_imageCache.Clear();
         LoadBriefings();
     }
 
@@ -203,6 +203,7 @@ public class BriefingManager : MonoBehaviour
                     else
                     {
                         Debug.LogError($"[BriefingManager] Apps Script error: {response.error}");
+                        useLocalJSON = true;
                     }
                 }
                 catch (Exception ex)
@@ -240,10 +241,8 @@ public class BriefingManager : MonoBehaviour
 
         m_briefingsByMission.Clear();
 
-        // Starts at index LastMissionID - 1 of the flat step list, so rows before that index are
-        // skipped entirely; with LastMissionID 3 the first two rows are never grouped, whatever
-        // mission they belong to.
-        for (int i = (LastMissionID - 1) ; i < m_allBriefingSteps.Count; i++)
+        // Every row of the flat step list is grouped under its own mission.
+        for (int i = 0; i < m_allBriefingSteps.Count; i++)
         {
             var step = m_allBriefingSteps[i];
 
@@ -258,16 +257,16 @@ public class BriefingManager : MonoBehaviour
             if (isLocalBrief)
             {
                 print("Doing Local Brief");
-                // Local images are looked up by mission slot LastMissionID - 1 and then by
-                // sequenceId used as a list index, so each local illustration list needs an entry
-                // at every sequenceId the JSON uses.
-                m_imageCache[step.sequenceId] = missionLocalIllustrations[(LastMissionID - 1)].localIllustrations[step.sequenceId].illustration;
+                // Local images are looked up by the step's mission slot missionId - 1 and then by
+                // the illustration whose stepID is the step's sequenceId, so each mission the JSON
+                // uses needs a slot; a sequenceId with no illustration gets no picture.
+                m_imageCache[(step.missionId, step.sequenceId)] = missionLocalIllustrations[step.missionId - 1].localIllustrations.Find(x => x.stepID == step.sequenceId).illustration;
             }
-            else if (!string.IsNullOrEmpty(step.briefingImage) && !m_imageCache.ContainsKey(step.sequenceId))
+            else if (!string.IsNullOrEmpty(step.briefingImage) && !m_imageCache.ContainsKey((step.missionId, step.sequenceId)))
             {
                 print("Doing Online Brief");
                 // Pre-cache images for smooth UI
-                yield return StartCoroutine(PreCacheImage(step.briefingImage, step.sequenceId));
+                yield return StartCoroutine(PreCacheImage(step.briefingImage, (step.missionId, step.sequenceId)));
             }
             
                 
@@ -300,10 +299,10 @@ public class BriefingManager : MonoBehaviour
     }
     
     /// <summary>
-    /// Cache key is the step's sequenceId alone, so steps from different missions with the same
-    /// sequenceId share one image slot. A failed request leaves no entry.
+    /// Cache key is the step's missionId and sequenceId, so each mission's steps have their own
+    /// image slots. A failed request leaves no entry.
     /// </summary>
-    IEnumerator PreCacheImage(string url, int _keyID)
+    IEnumerator PreCacheImage(string url, (int, int) _keyID)
     {
         using (UnityWebRequest request = UnityWebRequestTexture.GetTexture(url))
         {

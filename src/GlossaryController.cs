@@ -72,8 +72,9 @@ public class GlossaryController : MonoBehaviour
         
         for (int i = 0; i < quizOptionButtons.Count; i++)                                                                         //update answer options in the quiz
         {
-            // Buttons beyond the option count keep their old text and listeners from the previous
-            // entry and remain interactable.
+            // Buttons beyond the option count are hidden, so none keeps an earlier entry's text and
+            // listener.
+            quizOptionButtons[i].gameObject.SetActive(i < quizData.options.Count);
             if (i < quizData.options.Count)                                                                                       //updates buttons only if they were enough buttons to represent the answers to the question (e.g q:what food are you? a:rae,juice)
             {
                 quizOptionButtons[i].GetComponentInChildren<TextMeshProUGUI>().text = quizData.options[i];                        //updates the specific answer to that question by updating text box under the parent gameObject (button representing option)

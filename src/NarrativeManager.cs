@@ -107,9 +107,8 @@ public class NarrativeManager : MonoBehaviour
         var t_narrative = gameNarratives.Find(v => v.missionID == missionID);
 
         //search which script to narrate
-        currentScript = t_narrative.scripts.Find(x => x.id == _scriptID);
-        // A missing script is logged and nothing is shown. If no narrative matches missionID,
-        // t_narrative is null and the Find call before this check throws.
+        currentScript = t_narrative?.scripts.Find(x => x.id == _scriptID);
+        // A missing script, or no narrative for missionID, is logged and nothing is shown.
         if (currentScript == null)
         {
             Debug.LogError($"Script with ID {_scriptID} not found in mission {missionID}");
@@ -122,14 +121,14 @@ public class NarrativeManager : MonoBehaviour
         IdentifyGlossaryWord(message.text);
 
         //toggle timer
+        // Stops any timer left from an earlier script, whether this one is timed or not, so no
+        // countdown but its own advances this dialogue.
+        if (dialogTimerRoutine != null)
+        {
+            StopCoroutine(dialogTimerRoutine);
+        }
         if (currentScript.isTimedDialog)
         {
-            // Stops any timer left from an earlier script, so two countdowns never advance the
-            // same dialogue.
-            if (dialogTimerRoutine != null)
-            {
-                StopCoroutine(dialogTimerRoutine);
-            }
             dialogTimerRoutine = StartCoroutine(FillElapseRoutine());
         }
 
@@ -151,7 +150,7 @@ public class NarrativeManager : MonoBehaviour
             // 0.5; a timeToNext of 0 gives a division by zero.
             dialogFillImage.fillAmount = time / currentScript.timeToNext;
 
-            yield return new WaitForSeconds(Time.deltaTime);
+            yield return null;
         }
 
         // Passes true so the next message starts its own countdown, which chains the timer until
@@ -163,6 +162,12 @@ public class NarrativeManager : MonoBehaviour
     public void NextNarrative(bool isTimed = false)
     {
         currentMsg++;
+        // A countdown still running (the player advanced by hand) is stopped, so it cannot
+        // advance the dialogue again.
+        if (dialogTimerRoutine != null)
+        {
+            StopCoroutine(dialogTimerRoutine);
+        }
         // Once past the last message the exit animation plays. Pressing again after that
         // increments further and plays the exit animation again.
         if (currentMsg < currentScript.messages.Count)
@@ -172,7 +177,8 @@ public class NarrativeManager : MonoBehaviour
 
             IdentifyGlossaryWord(message.text);
 
-            if (isTimed)
+            // A press on a timed script starts the next message's own countdown too.
+            if (isTimed || currentScript.isTimedDialog)
             {
                 dialogTimerRoutine = StartCoroutine(FillElapseRoutine());
             }
@@ -191,32 +197,32 @@ public class NarrativeManager : MonoBehaviour
         Debug.Log("Trying to identify glossary words in dialog: " + dialogText);
         uniqueWords.ForEach(x =>
         {
-            // The plain word and its lower-case form are checked separately, so a line holding
-            // both forms registers the same word twice. Default items are skipped because
-            // AddDefaults registers them.
-            if (dialogText.Contains(x) && !defaultGlossaryItems.Contains(x))
+            // The plain word and its lower-case form are checked separately, each as a whole word;
+            // a word already in the glossary is not registered again. Default items are skipped
+            // because AddDefaults registers them.
+            if (Regex.IsMatch(dialogText, $@"\b{Regex.Escape(x)}\b") && !defaultGlossaryItems.Contains(x) && !GlossaryController.Instance.glossaryItems.Exists(g => g.title == x))
             {
                 RegexOptions options = RegexOptions.None;
                 Regex regex = new Regex($@"\b{Regex.Escape(x)}\b", options);
-                // The colour tag is written into the local copy only and is never put back on
-                // message.text.
-                dialogText = regex.Replace(dialogText, "<color = blue>" + x + "</color>");
+                dialogText = regex.Replace(dialogText, "<color=blue>" + x + "</color>");
 
                 wordBase.FetchData(x);
                 GlossaryController.Instance.AddGlossaryItem(x, wordBase.description, wordBase.viewIllustration, wordBase.WordQuiz);
                 OnGlossaryWordAdded.Raise();
             }
-            if (dialogText.Contains(x.ToLower()) && !defaultGlossaryItems.Contains(x))
+            if (Regex.IsMatch(dialogText, $@"\b{Regex.Escape(x.ToLower())}\b") && !defaultGlossaryItems.Contains(x) && !GlossaryController.Instance.glossaryItems.Exists(g => g.title == x))
             {
                 RegexOptions options = RegexOptions.None;
                 Regex regex = new Regex($@"\b{Regex.Escape(x.ToLower())}\b", options);
-                dialogText = regex.Replace(dialogText, "<color = blue>" + x.ToLower() + "</color>");
+                dialogText = regex.Replace(dialogText, "<color=blue>" + x.ToLower() + "</color>");
 
                 wordBase.FetchData(x);
                 GlossaryController.Instance.AddGlossaryItem(x, wordBase.description, wordBase.viewIllustration, wordBase.WordQuiz);
                 OnGlossaryWordAdded.Raise();
             }
         });
+        // Shows the line with the registered words highlighted.
+        message.text = dialogText;
     }
 
     public void AddDefaults()

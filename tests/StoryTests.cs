@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -21,14 +22,15 @@ public class StoryTests : GameTest
     const string Intro1 = "Good work, defender. Now meet the threats you will face.";
 
     static BriefingController Briefing => Find<BriefingController>();
-    static Sprite LocalPicture(int i) => Find<BriefingManager>().missionLocalIllustrations[0].localIllustrations[i].illustration;
+    static Sprite LocalPicture(int i, int mission = 0) => Find<BriefingManager>().missionLocalIllustrations[mission].localIllustrations[i].illustration;
 
     static GlossaryItem Entry(string title) => Find<GlossaryController>().contentContainer.GetComponentsInChildren<GlossaryItem>()
         .First(e => e.GetComponentInChildren<TextMeshProUGUI>().text == title);
 
     [Fact]
-    public void BriefingFromServer_ShowsSpeakerAndServedImages_NextWalksSortedMissionNotes_CompletionIsRemembered()
+    public void BriefingFromServer_AfterALaterMission_ShowsSpeakerAndEachMissionsServedImages_NextWalksSortedMissionNotes_CompletionIsRemembered()
     {
+        PlayerPrefs.SetInt("LastMissionID", 2);   // a later mission was played: every mission's rows still load
         Load("Story");
         Assert.False(Briefing.briefingSkip.gameObject.activeSelf);
         int completed = 0;
@@ -50,13 +52,18 @@ public class StoryTests : GameTest
         Assert.False(OnScreen(Mission1[4]));
         Assert.True(OnScreen(Intro1));
         Assert.Equal(1, PlayerPrefs.GetInt("HasSeenBriefing"));
+        // Mission 2's step shares sequence 0 with mission 1's first, but has its own image (briefing-2.png).
+        Briefing.PrepareMissionBrief(1);
+        Briefing.StartBriefing();
+        Assert.StartsWith(Mission2, Briefing.dialogText.text);
+        Assert.Equal(48, Briefing.dialogSubjectImage.sprite.texture.width);
 
         Do("scene Story", "wait 0.5");
         Assert.True(Briefing.briefingSkip.gameObject.activeSelf);
     }
 
     [Fact]
-    public void BriefingFromLocalJson_WhenChosenAndWhenTheServerRequestFails_UsesTheLocalIllustrations()
+    public void BriefingFromLocalJson_WhenChosenOrTheServerFailsOrSendsNoData_UsesEachMissionsIllustrations_PreparedAgainDropsOldNotes()
     {
         Load("Story");
         Find<BriefingManager>().goLocalBriefing = true;
@@ -68,9 +75,23 @@ public class StoryTests : GameTest
         Do("click Next", "click Next");
         Assert.True(OnScreen(Mission1[2]));
         Assert.Same(LocalPicture(1), Briefing.dialogSubjectImage.sprite);
+        // Prepared again midway, for mission 2: its note and picture, nothing left of mission 1.
+        Briefing.PrepareMissionBrief(1);
+        Briefing.StartBriefing();
+        Assert.True(OnScreen(Mission2));
+        Assert.Same(LocalPicture(0, mission: 1), Briefing.dialogSubjectImage.sprite);
+        Do("click Next");
+        Assert.True(OnScreen(Intro1));
 
         GameScenes.ServerUrl = "http://127.0.0.1:1";   // nothing listens: the request fails
         Do("scene Story", "wait 0.5", "click Begin", "wait 4");
+        Assert.True(OnScreen(Mission1[0]));
+        Assert.Same(LocalPicture(0), Briefing.dialogSubjectImage.sprite);
+
+        // The script URL answers successfully but with no briefing data (here the leaderboard's reply).
+        Do("scene Story", "wait 0.5");
+        GameScenes.SetSerialized(Find<BriefingManager>(), "m_appsScriptUrl", Server.BaseUrl + "/api/leaderboard");
+        Do("click Begin", "wait 4");
         Assert.True(OnScreen(Mission1[0]));
         Assert.Same(LocalPicture(0), Briefing.dialogSubjectImage.sprite);
     }
@@ -148,12 +169,54 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void GlossaryEntry_ShowsDetailsArtAndQuiz_OnlyTheCorrectOptionRewards_ButtonsLockAfterAPick()
+    public void TimedNarrative_APressGivesTheNextMessageItsOwnCountdown_AnotherScriptStopsTheOldOne()
+    {
+        Load("Story");
+        var narrative = Find<NarrativeManager>();
+        narrative.ReadScriptByID("reward");
+        Do("wait 1", "click Continue", "wait 2.8");
+        Assert.True(OnScreen("Every word you learn makes the network safer."));
+        Assert.InRange(narrative.dialogFillImage.fillAmount, 0.02f, 0.3f);
+        Do("wait 1.5");
+        Assert.False(narrative.dialogBox.activeSelf);
+
+        narrative.ReadScriptByID("reward");
+        Do("wait 1");
+        narrative.ReadScriptByID("intro");   // untimed
+        Do("wait 3");
+        Assert.True(OnScreen(Intro1));
+    }
+
+    [Fact]
+    public void GlossaryWords_CountOnlyAsWholeWords_AndOnlyOnce()
     {
         Load("Story");
         Do("wait 1");
+        var narrative = Find<NarrativeManager>();
+        var glossary = Find<GlossaryController>();
+        int added = 0;
+        GameScenes.StoryWordAdded.RegisterListener(_ => added++);
+        narrative.gameNarratives[0].scripts.Add(new NarrativeManager.Script
+        {
+            id = "tips", speaker = GameScenes.StoryAnalyst,
+            messages = new List<string> { "Antimalware tools help, but phishing mail still needs your eyes." },
+        });
+
+        narrative.ReadScriptByID("tips");
+        narrative.ReadScriptByID("intro");
+        Do("click Continue");   // "Phishing is a fake message ..."
+        Assert.Equal(new[] { "CIA Triad", "Phishing" }, glossary.glossaryItems.Select(g => g.title));
+        Assert.Equal(1, added);
+    }
+
+    [Fact]
+    public void GlossaryEntry_ShowsDetailsArtAndQuiz_OnlyTheCorrectOptionRewards_ButtonsLockAfterAPick_UnusedOptionsHide()
+    {
+        Load("Story");
+        GameScenes.StoryGlossaryKey.DictionaryWords[2].quiz.options.RemoveAt(2);   // Malware's quiz has two options
+        Do("wait 1");
         Find<NarrativeManager>().ReadScriptByID("intro");
-        Do("click Continue");
+        Do("click Continue", "click Continue");
         var glossary = Find<GlossaryController>();
         int rewards = 0;
         GameScenes.StoryQuizReward.RegisterListener(_ => rewards++);
@@ -178,5 +241,11 @@ public class StoryTests : GameTest
         Assert.All(glossary.quizOptionButtons, b => Assert.False(b.interactable));
         Do("wait 1");
         Assert.True(OnScreen("Correct! You earned a reward."));
+
+        // Malware's two options after Firewall's three (its third, correct): no third button is left to click.
+        Do("click Firewall", "click Malware");
+        Assert.True(OnScreen("Turning off the antivirus"));
+        Assert.False(UIHost.Click("Blocks unwanted traffic"));
+        Assert.Equal(1, rewards);
     }
 }
