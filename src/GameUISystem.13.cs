@@ -535,9 +535,9 @@ public partial class GameUISystem : MonoBehaviour
         if (string.IsNullOrEmpty(s)) return "";
         // Backslashes are escaped first so the backslashes added for quotes and newlines are not
         // doubled. Carriage returns are dropped and the result trimmed. Other control characters
-        // such as tabs pass through unescaped.
-        return s.Replace("\\", "\\\\").Replace("\"", "\\\"")
-                .Replace("\n", "\\n").Replace("\r", "").Trim();
+        // such as tabs become \u escapes, as JSON strings may not hold them raw.
+        return System.Text.RegularExpressions.Regex.Replace(s.Replace("\\", "\\\\").Replace("\"", "\\\"")
+                .Replace("\n", "\\n").Replace("\r", "").Trim(), @"[\x00-\x1f]", m => $"\\u{(int)m.Value[0]:x4}");
     }
 
     // ── ASSET MODAL ───────────────────────────────────────────────────────────

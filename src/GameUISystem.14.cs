@@ -50,9 +50,9 @@ public partial class GameUISystem : MonoBehaviour {
         var ue = go.AddComponent<UIEffect>();
         ue.samplingFilter = SamplingFilter.None; ue.samplingIntensity = 0f;
         ue.shadowMode = ShadowMode.Outline8;
-        ue.shadowDistance = new Vector2(1f, 1f);
+        ue.shadowDistance = dist ?? new Vector2(1f, 1f);
         ue.shadowIteration = 1; ue.shadowColorFilter = ColorFilter.MultiplyLuminance;
-        ue.shadowColor = new Color(0f, 0f, 0f, 0f);
+        ue.shadowColor = col ?? Color.black;
         ue.shadowFade = 0.37f; ue.shadowBlurIntensity = 0.09f;
     }
 
@@ -80,7 +80,8 @@ public partial class GameUISystem : MonoBehaviour {
     Image FillImg(RectTransform rt, Color col, Sprite spr) {
         // Reuses an existing Image so calling this twice on one transform never adds a second
         // graphic.
-        var img = rt.GetComponent<Image>() ?? rt.gameObject.AddComponent<Image>();
+        var img = rt.GetComponent<Image>();
+        if (img == null) img = rt.gameObject.AddComponent<Image>();
         img.color = col;
         // Sliced mode needs a sprite, so with a null sprite the image keeps its current type.
         if (spr != null) { img.sprite = spr; img.type = Image.Type.Sliced; }

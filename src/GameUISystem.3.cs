@@ -528,8 +528,8 @@ public partial class GameUISystem : MonoBehaviour
         }
 
         // Every existing card moves down one slot to free slot 0. Cancelling first stops an
-        // earlier slide or a fill tween on the same GameObject from fighting the new one. Because
-        // cancel works per GameObject, it also stops that card's progress-bar shrink.
+        // earlier slide on the same GameObject from fighting the new one. The progress-bar shrink
+        // runs on the fill's own GameObject, so it carries on.
         for (int i = 0; i < _toasts.Count; i++)
         {
             _toasts[i].TargetY = ToastSlotY(i + 1);
@@ -557,7 +557,7 @@ public partial class GameUISystem : MonoBehaviour
         SetW(card.Fill, PromptW);
         // The accent bar shrinks linearly from full width to zero over PromptLifetime. It shares a
         // lifetime with ToastAutoHide, so the bar empties just as the card is removed.
-        LeanTween.value(card.RT.gameObject, PromptW, 0f, PromptLifetime)
+        LeanTween.value(card.Fill.gameObject, PromptW, 0f, PromptLifetime)
             .setEase(LeanTweenType.linear)
             .setOnUpdate((float w) => SetW(card.Fill, w));
 

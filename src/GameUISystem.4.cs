@@ -151,7 +151,7 @@ public partial class GameUISystem : MonoBehaviour
     private void OpenSidebar(EInfo info)
     {
         // Only writes when play is running, so an existing pause is left as it is.
-        if (Time.timeScale > 0f) Time.timeScale = 0f;
+        if (Time.timeScale > 0f) { Time.timeScale = 0f; _sPaused = true; }
         _sCurrentInfo = info;
         _sTitle.text = info.Title; _sSec.text = info.SecHdr.ToUpper(); _sBody.text = info.Body; _sTag.text = info.Tag;
         _sTag.color = AccentOnLight(info.Accent); _sTagBg.color = DarkMode ? info.Dim : new Color(info.Accent.r, info.Accent.g, info.Accent.b, 0.2f);
@@ -189,12 +189,13 @@ public partial class GameUISystem : MonoBehaviour
 
     /// <summary>
     /// Slides out the quiz and Learn More panels if they are open, then the sidebar. The sidebar's
-    /// completion either opens the dome (when fk is set) or resumes play.
+    /// completion either opens the dome (when fk is set) or resumes play if the sidebar paused it.
     /// </summary>
     private void CloseAll()
     {
         // This matches the hidden positions used when the overlay panels are built.
         float qHidden = IsMobile ? -(540f + CardH * 0.5f + ToastMargin) : -(SidebarW + ToastMargin);
+        bool qzWasOpen = _qzOpen;   // read before the quiz block clears it, for Learn More's delay
         if (_qzOpen)
         {
             // The flag is cleared before the tween, so a second call does not start another close.
@@ -205,8 +206,8 @@ public partial class GameUISystem : MonoBehaviour
         if (_lmOpen)
         {
             _lmOpen = false; LeanTween.cancel(_lmRT.gameObject);
-            if (IsMobile) LeanTween.value(_lmRT.gameObject, _lmRT.anchoredPosition.y, qHidden, 0.28f).setDelay(_qzOpen ? 0.06f : 0f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInBack).setOnUpdate(y => SetAY(_lmRT, y)).setOnComplete(() => _lmRT.gameObject.SetActive(false));
-            else LeanTween.value(_lmRT.gameObject, _lmRT.anchoredPosition.x, qHidden, 0.28f).setDelay(_qzOpen ? 0.06f : 0f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInBack).setOnUpdate(x => SetAX(_lmRT, x)).setOnComplete(() => _lmRT.gameObject.SetActive(false));
+            if (IsMobile) LeanTween.value(_lmRT.gameObject, _lmRT.anchoredPosition.y, qHidden, 0.28f).setDelay(qzWasOpen ? 0.06f : 0f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInBack).setOnUpdate(y => SetAY(_lmRT, y)).setOnComplete(() => _lmRT.gameObject.SetActive(false));
+            else LeanTween.value(_lmRT.gameObject, _lmRT.anchoredPosition.x, qHidden, 0.28f).setDelay(qzWasOpen ? 0.06f : 0f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInBack).setOnUpdate(x => SetAX(_lmRT, x)).setOnComplete(() => _lmRT.gameObject.SetActive(false));
         }
         // Nothing below runs unless the sidebar is open, so timeScale is only restored by the
         // sidebar's close.
@@ -215,14 +216,14 @@ public partial class GameUISystem : MonoBehaviour
         if (IsMobile)
         {
             // The 0.1 s delay lets the overlay panels start leaving first. timeScale is restored
-            // only after the panel is gone.
+            // only after the panel is gone, and only when the sidebar's open made the pause.
             LeanTween.value(_sRT.gameObject, _sRT.anchoredPosition.y, _sHidden, 0.32f).setDelay(0.1f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInExpo).setOnUpdate(y => SetAY(_sRT, y))
-                .setOnComplete(() => { _sRT.gameObject.SetActive(false); if (fk) OpenDome(); else Time.timeScale = 1f; });
+                .setOnComplete(() => { _sRT.gameObject.SetActive(false); if (fk) OpenDome(); else if (_sPaused) Time.timeScale = 1f; _sPaused = false; });
         }
         else
         {
             LeanTween.value(_sRT.gameObject, _sRT.anchoredPosition.x, _sHidden, 0.32f).setDelay(0.1f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInExpo).setOnUpdate(x => SetAX(_sRT, x))
-                .setOnComplete(() => { _sRT.gameObject.SetActive(false); if (fk) OpenDome(); else Time.timeScale = 1f; });
+                .setOnComplete(() => { _sRT.gameObject.SetActive(false); if (fk) OpenDome(); else if (_sPaused) Time.timeScale = 1f; _sPaused = false; });
         }
     }
 
@@ -286,7 +287,7 @@ public partial class GameUISystem : MonoBehaviour
         AnchorPivot(_lmTitle.rectTransform, V2(0f, 1f), V2(1f, 1f), V2(0.5f, 1f));
         _lmTitle.rectTransform.offsetMin              = new Vector2(24f, 0f);
         _lmTitle.rectTransform.offsetMax              = new Vector2(-24f, 0f);
-        _lmTitle.rectTransform.sizeDelta              = new Vector2(0f, 40f);
+        _lmTitle.rectTransform.sizeDelta              = new Vector2(_lmTitle.rectTransform.sizeDelta.x, 40f);
         _lmTitle.rectTransform.anchoredPosition       = new Vector2(0f, -28f);
         _lmTitle.alignment                            = TextAlignmentOptions.Center;
 

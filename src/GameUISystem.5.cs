@@ -22,6 +22,9 @@ public partial class GameUISystem : MonoBehaviour
         _lmBody.text = _sCurrentInfo.MoreBody ?? _sCurrentInfo.Body;
         ApplySidebarTheme();
         _lmRT.gameObject.SetActive(true);
+        // Cancels a close slide still running, so its completion cannot deactivate the panel
+        // after it has reopened.
+        LeanTween.cancel(_lmRT.gameObject);
 
         if (IsMobile)
         {

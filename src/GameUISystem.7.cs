@@ -152,7 +152,7 @@ public partial class GameUISystem : MonoBehaviour
 
         // Runs once at build time on the hidden root, ignoring time scale so it still completes
         // while the game is paused at timeScale 0.
-        _quitRT.gameObject.transform.LeanScale(Vector3.one * 2f, 0.1f).setIgnoreTimeScale(true);
+        _quitRT.gameObject.transform.LeanScale(Vector3.one, 0.1f).setIgnoreTimeScale(true);
     }
 
     private void OpenQuitConfirm()

@@ -96,7 +96,7 @@ public partial class GameUISystem : MonoBehaviour
     RectTransform _sRT;
     Image  _sPanel, _sEdge, _sTileBg, _sTileImg, _sTagBg, _sDivImg, _sCloseImg, _sLearnMoreImg;
     TextMeshProUGUI _sTileIcon, _sTitle, _sTag, _sSec, _sBody, _sCloseLbl, _sLearnMoreLbl;
-    bool  _sOpen;
+    bool  _sOpen, _sPaused;   // _sPaused: the sidebar made the pause, so its close resumes play
     float _sShown, _sHidden;
     EInfo _sCurrentInfo;
 
@@ -463,7 +463,7 @@ public partial class GameUISystem : MonoBehaviour
         _answeredQuestions.Clear();
         SeedBeginnerIntel();
 
-        _sOpen = false;
+        _sOpen = _sPaused = false;
         if (_sRT != null) _sRT.gameObject.SetActive(false);
         _lmOpen = false;
         if (_lmRT != null) _lmRT.gameObject.SetActive(false);

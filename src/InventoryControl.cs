@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// Tab menu in which exactly one window and one highlighter are shown at a time. previousOption
-/// tracks the open tab.
+/// tracks the last tab opened.
 /// </summary>
 public class InventoryControl : MonoBehaviour, ISoundRequest
 {
@@ -37,18 +37,15 @@ public class InventoryControl : MonoBehaviour, ISoundRequest
     
     public void SelectOption(int option)
     {
-        // Reselecting the open tab does not destroy the old highlighter, so a second one is added
-        // on top of it.
+        // Reselecting the open tab keeps its window; the old highlighter is always destroyed, so
+        // only the new one is shown.
         if (option != previousOption)
         {
             accessWindows[previousOption].SetActive(false);
-            
-            
-            if (previousHighlighter != null)
-            {
-                 Destroy(previousHighlighter);
-            }
-           
+        }
+        if (previousHighlighter != null)
+        {
+             Destroy(previousHighlighter);
         }
         
         
@@ -62,9 +59,9 @@ public class InventoryControl : MonoBehaviour, ISoundRequest
             
             //play click sound when button is pressed
             inventorySound.PlaySound("UI_Click");
+            // Only an option with a window is stored, as the next call closes its window.
+            previousOption = option;
         }
-        
-        previousOption = option;
     }
 
     private int previousOption;

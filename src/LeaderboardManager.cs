@@ -165,18 +165,19 @@ public class LeaderboardManager : MonoBehaviour
 
         if (request.result == UnityWebRequest.Result.Success)
         {
+            FetchResponse response = null;
             try
             {
-                var response = JsonUtility.FromJson<FetchResponse>(request.downloadHandler.text);
-                // onComplete is called once on every path and always gets a non-null list, which
-                // is empty when there are no entries, the parse fails or the request fails.
-                onComplete?.Invoke(response?.entries ?? new List<LeaderboardEntry>());
+                response = JsonUtility.FromJson<FetchResponse>(request.downloadHandler.text);
             }
             catch (Exception e)
             {
                 Debug.LogWarning($"[Leaderboard] Fetch parse error: {e.Message}");
-                onComplete?.Invoke(new List<LeaderboardEntry>());
             }
+            // onComplete is called once on every path, outside the try so its own errors are not
+            // taken for a parse error, and always gets a non-null list, which is empty when there
+            // are no entries, the parse fails or the request fails.
+            onComplete?.Invoke(response?.entries ?? new List<LeaderboardEntry>());
         }
         else
         {

@@ -203,8 +203,9 @@ public class MusicPlayer: MonoBehaviour
     {
         if (clipIndex < 0 || clipIndex >= Playlist.Length) return;
         AudioClip clip = Playlist[clipIndex];
-        // A null entry is skipped by moving on to the next track.
-        if (clip == null) { PlayNextTrack(); return; }
+        // A null entry is skipped by moving on to the next track; with no clip in any slot there is
+        // nothing to move on to.
+        if (clip == null) { if (System.Array.Exists(Playlist, c => c != null)) PlayNextTrack(); return; }
 
         // Cross-fade: move outgoing clip onto _fadeSrc, load new clip on _src
         if (FadeDuration > 0f && _src.isPlaying)

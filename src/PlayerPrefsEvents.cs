@@ -19,9 +19,6 @@ public class PlayerPrefsEvents : MonoBehaviour
     void OnEnable()
     {
         if (CheckBoolOnEnable)
-            if (PlayerPrefs.GetInt(key, 0) == checkValue)
-            {
-                boolEvent?.Invoke(PlayerPrefs.GetInt(key, 0) == checkValue);
-            }
+            boolEvent?.Invoke(PlayerPrefs.GetInt(key, 0) == checkValue);
     }
 }

@@ -101,9 +101,13 @@ public class ExtrasTests : GameTest
         Do("wait 0.1");
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
 
+        var prefs = Object.FindObjectOfType<PlayerPrefsEvents>();
         PlayerPrefs.SetInt("HasSeenBriefing", 0);
-        Object.FindObjectOfType<PlayerPrefsEvents>().CheckIntKey();
+        prefs.enabled = false; prefs.enabled = true;   // enabled with the briefing unseen: the check raises false
         Assert.False(OnScreen("Replay Briefing"));
+        PlayerPrefs.SetInt("HasSeenBriefing", 1);
+        prefs.CheckIntKey();
+        Assert.True(OnScreen("Replay Briefing"));
 
         Do("click Exit App");
         Assert.True(EngineHost.QuitRequested);
@@ -149,12 +153,15 @@ public class ExtrasTests : GameTest
         Do("click Weapons Tab");
         Assert.True(OnScreen("Firewall Baton"));
         Assert.False(OnScreen(GameScenes.Items.Assets[0].ItemName));
-        Do("click Intel Tab");
+        Do("click Intel Tab", "click Intel Tab");   // the open tab clicked again
         Assert.Single(GameScenes.Inventory.accessWindows, w => w.activeSelf);
         Assert.True(GameScenes.Inventory.accessWindows[2].activeSelf);
         var highlights = Object.FindObjectsOfType<Image>().Where(i => i.name.StartsWith("Option Highlighter")).ToList();
         Assert.Single(highlights);
         Assert.Equal("Intel Tab", highlights[0].transform.parent.parent.name);
+        GameScenes.TabOrder.Raise(new[] { 3 });   // an option with no window, then a tab
+        Do("click Weapons Tab");
+        Assert.True(GameScenes.Inventory.accessWindows[1].activeSelf);
 
         var db = GameScenes.Items;
         var asset = db.Assets[0];
@@ -248,5 +255,13 @@ public class ExtrasTests : GameTest
 
         MusicPlayer.Instance.Previous();   // wraps from the first track to the last
         Assert.Equal("Track 3 - Uplink", MusicPlayer.Instance.CurrentTrackName);
+
+        // A playlist whose slots are all left empty plays nothing.
+        var music = MusicPlayer.Instance;
+        music.Stop();
+        music.Playlist = new AudioClip[3];
+        music.Play();
+        Do("wait 0.1");
+        Assert.False(music.IsPlaying);
     }
 }

@@ -71,6 +71,8 @@ public class UITests : GameTest
         GameUISystem.ShowAssetPrompt("CrownJewel");
         Do("wait 0.5", "click Crown Jewel", "click Learn More", "wait 0.5");
         Assert.True(OnScreen("Crown Jewel — Deep Dive"));
+        Do("click Back", "wait 0.1", "click Learn More", "wait 0.5");   // reopened inside its 0.3 s close slide
+        Assert.True(OnScreen("Crown Jewel — Deep Dive"));
         Do("click Take the Quiz", "wait 0.6");
         Assert.True(OnScreen("Which tower keeps the Crown Jewel safe from being 'revealed' or 'exposed'?"));
         Do("click The Confidentiality Tower", "click Submit", "wait 0.3");
@@ -126,6 +128,9 @@ public class UITests : GameTest
 
         Do("click PauseBtn", "wait 0.5", "click Quit Game", "wait 0.5");
         Assert.True(OnScreen("Quit Game?") && OnScreen("Are you sure you want to quit?"));
+        Assert.Equal(Vector3.one, Canvas.Find("QuitConfirm").localScale);
+        var shadow = Canvas.Find("QuitConfirm/Card/QuitBtn").GetComponent<Coffee.UIEffects.UIEffect>();
+        Assert.True(shadow.shadowDistance == new Vector2(0f, -2f) && shadow.shadowColor.a > 0f);
         Do("click Cancel", "wait 0.3");
         Assert.False(OnScreen("Quit Game?") || EngineHost.QuitRequested);
         Do("click Quit Game", "wait 0.5", "click Quit");
@@ -248,13 +253,15 @@ public class UITests : GameTest
         Assert.Equal(before, Server.Feedback.Count);
 
         Do("click CyberDefender42", "type Form Tester", "click Female", "click 13-15", "click Weekly", "click 4",
-           "click Anything else", "type Great game", "click Submit Feedback", "wait 0.3");
+           "click Anything else", "type Great game", "click Report any glitches", "type Stuck\tin wave 2",
+           "click Submit Feedback", "wait 0.3");
         Assert.True(OnScreen("Submitted  ✓") && OnScreen("Thank you! Your feedback has been recorded."));
         string posted = Server.Feedback.Last();
         Assert.Contains("\"username\":\"Form Tester\"", posted);
         Assert.Contains("\"gender\":\"Female\",\"age_group\":\"13-15\",\"gaming_frequency\":\"Weekly\"", posted);
         Assert.Contains("\"disappointment_level\":4", posted);
         Assert.Contains("\"general_feedback\":\"Great game\"", posted);
+        Assert.Contains("\"bugs_reported\":\"Stuck\\u0009in wave 2\"", posted);
         Do("wait 2.6");
         Assert.False(OnScreen("Share Your Feedback"));
         Assert.True(OnScreen("Paused"));                 // the pause menu under it stays
