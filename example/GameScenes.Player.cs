@@ -66,7 +66,7 @@ public static partial class GameScenes
 
         // ── The main camera rig ──
         var cam = MainCamera.gameObject;
-        cam.transform.rotation = Quaternion.Euler(45, 180, 0);   // TopDownCamera reads the yaw as its orbit: south, looking north
+        cam.transform.rotation = Quaternion.Euler(45, 0, 0);   // looking north, so TopDownCamera orbits south of the player
         Shaker = cam.AddComponent<CameraShaker>();
         CameraRig = cam.AddComponent<TopDownCamera>();
         CameraRig.Target = Player.transform;

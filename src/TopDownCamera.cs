@@ -169,8 +169,9 @@ public class TopDownCamera : MonoBehaviour
         _baseZoom = OrthographicSize; // Initialize base zoom
 
         // The camera keeps the yaw it was placed with in the scene rather than the field default
-        // of 45.
-        _currentRotationAngle = transform.eulerAngles.y;
+        // of 45. It orbits on the far side of the player from where it faces, so its orbit angle
+        // is that yaw turned half round.
+        _currentRotationAngle = transform.eulerAngles.y + 180f;
         _targetRotationAngle = _currentRotationAngle;
 
         // Initialize position

@@ -119,6 +119,8 @@ public class PlayerTests : GameTest
     public void Camera_follows_the_player_and_Q_E_or_LB_RB_rotate_around_it_snapping_to_quarter_turns()
     {
         Load(gamepad: true);
+        Do("wait 0.1");
+        Assert.True(Ahead.z > 0.99f);                  // placed looking north, it stays so: no swing round the player
         Do("wait 1", "hold D 1", "wait 2");
         Assert.Equal(P.position.x, Cam.position.x, 1);
         Assert.Equal(180f, Mathf.Abs(Orbit), 1);

@@ -248,6 +248,7 @@ public class UITests : GameTest
     {
         Load();
         int before = Server.Feedback.Count;
+        Do("wait 26");                                   // the onboarding cards, drawn over the menus, are done
         Do("click PauseBtn", "wait 0.5", "click Give Feedback", "wait 0.5", "click Submit Feedback", "wait 0.2");
         Assert.True(OnScreen("⚠  Display name is required."));
         Assert.Equal(before, Server.Feedback.Count);
