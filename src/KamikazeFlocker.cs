@@ -86,7 +86,7 @@ public class KamikazeFlocker : MonoBehaviour
         // With no target the flocker stands still, whatever its state.
         if (currentTarget == null) return;
 
-        // ✅ 修正：所有距離計算都忽略 Y 軸
+        // 所有距離計算都忽略 Y 軸
         Vector3 targetPos = new Vector3(currentTarget.position.x, yAxisPosition, currentTarget.position.z);
         float distToTarget = Vector3.Distance(new Vector3(transform.position.x, yAxisPosition, transform.position.z), targetPos);
 
@@ -102,7 +102,7 @@ public class KamikazeFlocker : MonoBehaviour
 
         if (currentState == EnemyState.Chasing)
         {
-            // ✅ 修正：撞碎判斷也用 XZ 平面，並扣掉目標半徑
+            // 撞碎判斷也用 XZ 平面，並扣掉目標半徑
             if (distToTarget - currentTargetRadius <= explodeDistance)
             {
                 Explode();
@@ -163,7 +163,7 @@ public class KamikazeFlocker : MonoBehaviour
         _hasAlerted = true;
     }
 
-    // ✅ 修正：優先判定順序 Shield > Player > Tower
+    // 優先判定順序 Shield > Player > Tower
     void UpdateTarget()
     {
         Transform bestTarget = null;
@@ -248,7 +248,7 @@ public class KamikazeFlocker : MonoBehaviour
                 separation += (transform.position - col.transform.position) / dist;
         }
 
-        // ✅ 修正：朝向目標撞擊，但 Y 軸鎖定在 yAxisPosition
+        // 朝向目標撞擊，但 Y 軸鎖定在 yAxisPosition
         Vector3 targetPos = new Vector3(currentTarget.position.x, yAxisPosition, currentTarget.position.z);
         Vector3 myPos = new Vector3(transform.position.x, yAxisPosition, transform.position.z);
         Vector3 dirToTarget = (targetPos - myPos).normalized;
