@@ -311,8 +311,7 @@ public class CameraShaker : MonoBehaviour
         // PerlinNoise gives roughly 0..1, and centring and doubling yields roughly -1..1. The
         // 0.471 slope keeps the two inputs from moving in lockstep.
         float noise = Mathf.PerlinNoise(seed + time, seed + time * 0.471f) - 0.5f + 0.0004f;
-        float scaled = noise * 2f;
-        return scaled;
+        return noise * 2f;
     }
 
     private void RandomizeSeeds()
