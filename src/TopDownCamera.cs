@@ -448,8 +448,7 @@ public class TopDownCamera : MonoBehaviour
                 // Snap to cardinal angle after 90 degree rotation
                 if (SnapToCardinalAngles)
                 {
-                    float snappedAngle = Mathf.Round(_targetRotationAngle / 90f) * 90f;
-                    _targetRotationAngle = snappedAngle;
+                    _targetRotationAngle = Mathf.Round(_targetRotationAngle / 90f) * 90f;
                 }
 
                 Debug.Log($"[Camera] Completed 90° rotation - Attempt {_rotationAttempts}/{MaxRotationAttempts}");
@@ -651,8 +650,7 @@ public class TopDownCamera : MonoBehaviour
     /// </summary>
     public void SnapToNearestCardinal()
     {
-        float snappedAngle = Mathf.Round(_currentRotationAngle / 90f) * 90f;
-        SetRotationAngle(snappedAngle);
+        SetRotationAngle(Mathf.Round(_currentRotationAngle / 90f) * 90f);
     }
 
     /// <summary>
