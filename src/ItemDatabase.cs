@@ -25,8 +25,7 @@ public class ItemDatabase : MonoBehaviour
         if (consumable != null) return consumable;
         
         // Check assets
-        Asset asset = Assets.Find(a => a.ItemName == itemName);
-        return asset;
+        return Assets.Find(a => a.ItemName == itemName);
     }
     
     // Get item by ID from all lists
@@ -41,8 +40,7 @@ public class ItemDatabase : MonoBehaviour
         if (consumable != null) return consumable;
         
         // Check assets
-        Asset asset = Assets.Find(a => a.ItemId == id);
-        return asset;
+        return Assets.Find(a => a.ItemId == id);
     }
     
     // Get weapon specifically by name
