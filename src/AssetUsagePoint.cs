@@ -267,11 +267,11 @@ public class AssetUsagePoint : MonoBehaviour
 
             // Trigger a wave equal to the number of fully built towers.
             // First3Towers=3 → 1 wave, FirstExtra(4th)=4 → 2 waves, SecondExtra(5th)=5 → 3 waves, then capped.
-            int towersBuilt = _playerAssetController.towersBuilt - 2;
+            int waveCount = _playerAssetController.towersBuilt - 2;
             // Index 0 (towersBuilt 3) gives 1 wave, 4 gives 2, 5 gives 3; with MaxConsecutiveWaves
             // = 3 every later placement stays at 3, and the floor of 1 keeps at least one wave
             // queued.
-            _consecutiveWavesRemaining = Mathf.Clamp(towersBuilt, 1, MaxConsecutiveWaves);
+            _consecutiveWavesRemaining = Mathf.Clamp(waveCount, 1, MaxConsecutiveWaves);
             _playerAssetController.towersBuilt++;
         }
 
@@ -323,11 +323,11 @@ public class AssetUsagePoint : MonoBehaviour
         StartEnemyWave();
     }
 
-    public void SetAcceptFX(bool b)
+    public void SetAcceptFX(bool correct)
     {
         var col = placementEffect.colorOverLifetime;
         col.enabled = true;
-        col.color = b ? placementEffectGradientB : placementEffectGradientR;
+        col.color = correct ? placementEffectGradientB : placementEffectGradientR;
     }
 
     void StartEnemyWave()
