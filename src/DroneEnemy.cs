@@ -300,10 +300,10 @@ public class DroneEnemy : MonoBehaviour
             Quaternion targetRotation = Quaternion.LookRotation(lookDirection);
             
             // Calculate banking tilt (but don't apply it yet)
-            float acceleration = -Vector3.Dot(velocity, transform.right);
+            float lateralSpeed = -Vector3.Dot(velocity, transform.right);
             // Sideways speed is scaled by 4 and then clamped to 65 degrees, so 5 units per second
             // of lateral motion gives a 20 degree bank.
-            float targetTilt = Mathf.Clamp(acceleration * 4f, -65f, 65f);
+            float targetTilt = Mathf.Clamp(lateralSpeed * 4f, -65f, 65f);
             
             // Smoothly interpolate the tilt
             _currentTilt = Mathf.Lerp(_currentTilt, targetTilt, Time.deltaTime * 8f);
