@@ -117,16 +117,16 @@ public class Trojan : MonoBehaviour
         float randomAngle  = Random.Range(centerAngle - halfArc, centerAngle + halfArc) * Mathf.Deg2Rad;
 
         Vector3 offset = new Vector3(Mathf.Sin(randomAngle), 0f, Mathf.Cos(randomAngle)) * circleRadius;
-        Vector3 noisyPos = circleCenter.position + offset;
+        Vector3 teleportPos = circleCenter.position + offset;
 
         // Height is kept from the current position, not taken from the centre.
-        noisyPos.y = transform.position.y;
+        teleportPos.y = transform.position.y;
 
-        transform.position = noisyPos;
+        transform.position = teleportPos;
         transform.rotation = Quaternion.Euler(0f, Random.Range(0f, 360f), 0f);
 
         if (teleportInVFX)
-            Instantiate(teleportInVFX, noisyPos, Quaternion.identity);
+            Instantiate(teleportInVFX, teleportPos, Quaternion.identity);
     }
 
     void SpawnRandomMinion()
