@@ -119,10 +119,10 @@ public class AssetController : MonoBehaviour
     /// <summary>
     /// Load initial asset
     /// </summary>
-    /// <param name="assetId"></param>
-    private void StarterAsset(int assetId)
+    /// <param name="assetIndex"></param>
+    private void StarterAsset(int assetIndex)
     {
-        AddNewAsset(assetId);
+        AddNewAsset(assetIndex);
     }
     
     /// <summary>
@@ -450,8 +450,7 @@ public class AssetController : MonoBehaviour
     {
         for (int i = 0; i < AssetUsagePoints.Count; i++)
         {
-            var p = AssetUsagePoints[i];
-            p.AcceptAll();
+            AssetUsagePoints[i].AcceptAll();
 
         }
     }
