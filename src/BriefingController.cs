@@ -102,17 +102,17 @@ public class BriefingController : MonoBehaviour, ISoundRequest
 
         for (int i = 0; i < mission.Count; i++)
         {
-            BriefingManager.BriefingStep iterator = mission[i];
+            BriefingManager.BriefingStep step = mission[i];
             //Generate a mission step for each sequence
-            if (prevSequence != iterator.sequenceId)
+            if (prevSequence != step.sequenceId)
             {
                 // The queue is copied because tempQueue is cleared and reused for the next group.
                 briefingSteps.Add(new MissionStep { stepID = prevSequence, stepNotes = new Queue<string>(tempQueue) });
                 tempQueue.Clear();
-                prevSequence = iterator.sequenceId;
+                prevSequence = step.sequenceId;
             }
 
-            tempQueue.Enqueue(iterator.briefingNote);
+            tempQueue.Enqueue(step.briefingNote);
         }
 
         // Flushes the last group, which the loop never closes because no id change follows it.
