@@ -36,7 +36,7 @@ public class EconomyManager : ScriptableObject
         set
         {
             this.m_Leaves = value;
-            currentEconomySave.leavesToSave = (int)this.m_Leaves;
+            currentEconomySave.leavesToSave = this.m_Leaves;
             on_LeavesChanged.Raise(this.m_Leaves);
         }
     }
@@ -50,7 +50,7 @@ public class EconomyManager : ScriptableObject
         set
         {
             this.m_TotalLeaves = value;
-            currentEconomySave.totalLeavesToSave = (int)this.m_TotalLeaves;
+            currentEconomySave.totalLeavesToSave = this.m_TotalLeaves;
             OnTotalLeavesChanged.Raise(this.m_TotalLeaves);
         }
     }
