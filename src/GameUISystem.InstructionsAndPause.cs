@@ -339,9 +339,9 @@ public partial class GameUISystem : MonoBehaviour
     }
 
     /// <summary>
-    /// fk is assigned after the toggle, so it holds the new paused state.
+    /// _reopenDomeOnSidebarClose is assigned after the toggle, so it holds the new paused state.
     /// </summary>
-    void TogglePause() { if (_pmOpen) ClosePause(); else OpenPause(); fk = _pmOpen; }
+    void TogglePause() { if (_pmOpen) ClosePause(); else OpenPause(); _reopenDomeOnSidebarClose = _pmOpen; }
 
     void OpenPause()
     {
@@ -383,7 +383,7 @@ public partial class GameUISystem : MonoBehaviour
         // The flag is cleared before the child panels close, so a re-entrant toggle sees the menu
         // as closed.
         _pmOpen = false;
-        fk = keepPaused;   // only the dome hand-off (row 3) keeps the sidebar's return to the dome
+        _reopenDomeOnSidebarClose = keepPaused;   // only the dome hand-off (row 3) keeps the sidebar's return to the dome
         // With keepPaused the game stays frozen while the menu animates away.
         if (!keepPaused) Time.timeScale = 1f;
         // The controls and quit-confirm panels close together with the menu, so neither is left

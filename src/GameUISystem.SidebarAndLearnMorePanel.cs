@@ -189,7 +189,8 @@ public partial class GameUISystem : MonoBehaviour
 
     /// <summary>
     /// Slides out the quiz and Learn More panels if they are open, then the sidebar. The sidebar's
-    /// completion either opens the dome (when fk is set) or resumes play if the sidebar paused it.
+    /// completion either opens the dome (when _reopenDomeOnSidebarClose is set) or resumes play if
+    /// the sidebar paused it.
     /// </summary>
     private void CloseAll()
     {
@@ -218,12 +219,12 @@ public partial class GameUISystem : MonoBehaviour
             // The 0.1 s delay lets the overlay panels start leaving first. timeScale is restored
             // only after the panel is gone, and only when the sidebar's open made the pause.
             LeanTween.value(_sRT.gameObject, _sRT.anchoredPosition.y, _sHidden, 0.32f).setDelay(0.1f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInExpo).setOnUpdate(y => SetAY(_sRT, y))
-                .setOnComplete(() => { _sRT.gameObject.SetActive(false); if (fk) OpenDome(); else if (_sPaused) Time.timeScale = 1f; _sPaused = false; });
+                .setOnComplete(() => { _sRT.gameObject.SetActive(false); if (_reopenDomeOnSidebarClose) OpenDome(); else if (_sPaused) Time.timeScale = 1f; _sPaused = false; });
         }
         else
         {
             LeanTween.value(_sRT.gameObject, _sRT.anchoredPosition.x, _sHidden, 0.32f).setDelay(0.1f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInExpo).setOnUpdate(x => SetAX(_sRT, x))
-                .setOnComplete(() => { _sRT.gameObject.SetActive(false); if (fk) OpenDome(); else if (_sPaused) Time.timeScale = 1f; _sPaused = false; });
+                .setOnComplete(() => { _sRT.gameObject.SetActive(false); if (_reopenDomeOnSidebarClose) OpenDome(); else if (_sPaused) Time.timeScale = 1f; _sPaused = false; });
         }
     }
 

@@ -125,7 +125,7 @@ public partial class GameUISystem : MonoBehaviour
     TextMeshProUGUI _pmTitleLbl;
     bool  _pmOpen;
     bool  _pmWasPaused;
-    bool  fk;   // pause menu left up for the dome (set by TogglePause/ClosePause): closing the intel sidebar reopens the dome instead of resuming
+    bool  _reopenDomeOnSidebarClose;   // pause menu left up for the dome (set by TogglePause/ClosePause): closing the intel sidebar reopens the dome instead of resuming
     float _pmShown, _pmHidden;
 
     bool _muted = false;
