@@ -125,13 +125,13 @@ public partial class GameUISystem : MonoBehaviour
         if (_winTimeDisplayLbl != null)
             _winTimeDisplayLbl.text = FormatTime(score.ElapsedSeconds);
 
-        // ── Stage 1: Dim — LeanTween ──────────────────────────────────────────
+        // ── Dim — LeanTween ──────────────────────────────────────────
         LeanTween.value(_winRT.gameObject, 0f, 0.82f, 0.55f)
             .setIgnoreTimeScale(true)
             .setEase(LeanTweenType.easeOutQuad)
             .setOnUpdate(a => SetAlpha(_winOverlayImg, a));
 
-        // ── Stage 2: Card pops in — LeanTween ────────────────────────────────
+        // ── Card pops in — LeanTween ────────────────────────────────
         foreach (var n in new[] { "CardBd", "Card", "Glow" })
         {
             // A missing child is skipped, so the card pop-in tolerates partial layouts.
@@ -177,7 +177,7 @@ public partial class GameUISystem : MonoBehaviour
         StartCoroutine(AnimateScoreRow(_winBigScoreLbl, 0, score.Total,
                                           0.75f, 1.8f, null));
 
-        // ── Stage 2.6: Expandable breakdown rows — staggered count-up ─────────
+        // ── Expandable breakdown rows — staggered count-up ─────────
         // Time row
         StartCoroutine(AnimateScoreRow(_winScoreTimeVal, 0, score.TimePoints,
                                          0.85f, 0.65f, "pts"));
@@ -212,7 +212,7 @@ public partial class GameUISystem : MonoBehaviour
                                                      0f, 0.45f, "pts"));
                                          }));
 
-        // ── Stage 2.7: TOTAL row + expand breakdown + bar + stars ─────────────
+        // ── TOTAL row + expand breakdown + bar + stars ─────────────
         StartCoroutine(AnimateScoreRow(_winScoreTotalVal, 0, score.Total,
                                          2.30f, 0.85f, null,
                                          onComplete: () =>
