@@ -97,13 +97,13 @@ public partial class GameUISystem : MonoBehaviour
 
         _winRT.gameObject.SetActive(true);
 
-        // assets = TotalWavesFaced; donations from RecordWin
-        int assets    = FindObjectOfType<AssetUsagePoint>()?.TotalWavesFaced ?? 0;
+        // waves = TotalWavesFaced; wins from RecordWin
+        int waves = FindObjectOfType<AssetUsagePoint>()?.TotalWavesFaced ?? 0;
         // RecordWin runs before scoring, and its return value is submitted alongside the score.
-        int donations = LeaderboardManager.Instance?.RecordWin() ?? 0;
+        int wins  = LeaderboardManager.Instance?.RecordWin() ?? 0;
 
         var score = CalculateScore();
-        LeaderboardManager.Instance?.SubmitScore(score.Total, assets, donations);
+        LeaderboardManager.Instance?.SubmitScore(score.Total, waves, wins);
 
         // Wire the feedback button (optional — only if present)
         var fbWinBtn = _winFeedbackBtnImg?.rectTransform.GetComponent<Button>();
