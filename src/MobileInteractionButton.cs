@@ -102,7 +102,7 @@ public class MobileInteractionButton : MonoBehaviour
     public float PulseScale = 0.08f;
 
     private int _pulseTweenId = -1;
-    bool shk;
+    bool _shakeStarted;
     private AssetController _assetController;
 
     void Awake()
@@ -147,10 +147,10 @@ public class MobileInteractionButton : MonoBehaviour
         _lastShownFrame  = Time.frameCount;
 
         // Start the shake animation when button appears
-        if (Instance.EnablePulseAnimation && !Instance.shk)
+        if (Instance.EnablePulseAnimation && !Instance._shakeStarted)
         {
             Instance.RandomShake(Instance._btnRT);
-            Instance.shk = true;
+            Instance._shakeStarted = true;
         }
 
         // Try to find AssetController reference if not already set
