@@ -244,7 +244,7 @@ public class MobileInteractionButton : MonoBehaviour
     {
     }
 
-    public void RandomShake(RectTransform fbWinRT)
+    public void RandomShake(RectTransform buttonRT)
     {
         // Movement parameters
         float moveDistance = 3.0f; // Small movement distance
@@ -253,8 +253,8 @@ public class MobileInteractionButton : MonoBehaviour
 
         // Shake along the x axis
         LeanTween.moveX(
-            fbWinRT.gameObject,
-            fbWinRT.transform.position.x + moveDistance,
+            buttonRT.gameObject,
+            buttonRT.transform.position.x + moveDistance,
             duration
         ).setEase(LeanTweenType.easeShake)
         .setOnComplete(() =>
@@ -264,10 +264,10 @@ public class MobileInteractionButton : MonoBehaviour
 
             // Each shake schedules the next one after a random 1 to 2 seconds. Both tweens ignore
             // time scale, so the shake continues while the game is paused.
-            LeanTween.delayedCall(fbWinRT.gameObject, delay, () =>
+            LeanTween.delayedCall(buttonRT.gameObject, delay, () =>
             {
                 // Repeat the shake by calling RandomShake recursively
-                RandomShake(fbWinRT);
+                RandomShake(buttonRT);
             }).setIgnoreTimeScale(true);
         }).setIgnoreTimeScale(true);
     }
