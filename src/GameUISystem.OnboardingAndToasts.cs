@@ -520,7 +520,7 @@ public partial class GameUISystem : MonoBehaviour
 
         // Caps the stack at four cards. Index 0 is the newest card, so the last entry is the
         // oldest, and that one is evicted before the new card is inserted.
-        if (_toasts.Count >= 4)
+        if (_toasts.Count >= ToastMax)
         {
             var oldest = _toasts[_toasts.Count - 1];
             _toasts.RemoveAt(_toasts.Count - 1);
