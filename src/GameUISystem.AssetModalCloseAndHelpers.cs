@@ -27,12 +27,12 @@ public partial class GameUISystem : MonoBehaviour {
         // Only this tween hides the card and its shadow, so it must keep the longest card duration
         // or they would vanish before the others finish.
         LeanTween.value(_amCard.gameObject,0f,-10f,.28f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInQuad)
-            .setOnUpdate((Action<float>)(y=>SetAY(cardRT,y))).setOnComplete((Action)(()=>{_amCard.gameObject.SetActive(false);_amCardBd.gameObject.SetActive(false);}));
+            .setOnUpdate(y=>SetAY(cardRT,y)).setOnComplete(()=>{_amCard.gameObject.SetActive(false);_amCardBd.gameObject.SetActive(false);});
         LeanTween.scale(shadowRT,new Vector3(.92f,.92f,1f),.28f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInQuad);
         // The backdrop fades from its current alpha over 0.26s, so it is gone slightly before the
         // card finishes moving.
         LeanTween.value(_amBackdrop.gameObject,_amBackdrop.color.a,0f,.26f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeOutQuad)
-            .setOnUpdate((Action<float>)(a=>SetAlpha(_amBackdrop,a))).setOnComplete((Action)(()=>_amBackdrop.gameObject.SetActive(false)));
+            .setOnUpdate(a=>SetAlpha(_amBackdrop,a)).setOnComplete(()=>_amBackdrop.gameObject.SetActive(false));
         // Game time resumes at once, not when the animation completes.
         Time.timeScale = 1f;
     }
