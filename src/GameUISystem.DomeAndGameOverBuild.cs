@@ -213,11 +213,11 @@ public partial class GameUISystem : MonoBehaviour {
             div.gameObject.AddComponent<Image>().color = T_Div;
 
             // Copied into a per-row local so each click handler opens its own row's entry.
-            var capturedName = info;
+            var capturedInfo = info;
             var btn = row.gameObject.AddComponent<Button>();
             StyleBtn(btn, rimg);
             // keepPaused keeps time stopped while the panel closes and the detail sidebar opens.
-            btn.onClick.AddListener(() => { CloseDome(keepPaused: true); OpenSidebar(capturedName); });
+            btn.onClick.AddListener(() => { CloseDome(keepPaused: true); OpenSidebar(capturedInfo); });
         }
         // The rows' auto-sized text depends on final rect sizes. The list is rebuilt, the canvases
         // are updated, then it is rebuilt again so sizes resolved in the first pass are applied.
