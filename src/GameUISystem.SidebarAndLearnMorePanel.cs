@@ -53,8 +53,8 @@ public partial class GameUISystem : MonoBehaviour
         ApplyBlur(_sPanel);
 
         // Close icon
-        var _sClb=34f;  // icon size
-        var xImg = IconBtn("CloseAll", card, _sClb, "✕", L_Ttl, null);
+        var closeIconSize=34f;  // icon size
+        var xImg = IconBtn("CloseAll", card, closeIconSize, "✕", L_Ttl, null);
         AnchorPivot(xImg.rectTransform, V2(1f, 1f), V2(1f, 1f), V2(1f, 1f));
         xImg.rectTransform.anchoredPosition = new Vector2(-18f, -18f);
         DropShadow(xImg.rectTransform.gameObject, new Vector2(0f, -2f));
@@ -275,8 +275,8 @@ public partial class GameUISystem : MonoBehaviour
 
         float fs = SidebarBodyFontSize;
         // Close X — icon size
-        var _lmclose = 34f;  // icon size
-        var cImg = IconBtn("CloseX", lmCard, _lmclose, "✕", L_Lo, null);
+        var closeIconSize = 34f;  // icon size
+        var cImg = IconBtn("CloseX", lmCard, closeIconSize, "✕", L_Lo, null);
         AnchorPivot(cImg.rectTransform, V2(1f, 1f), V2(1f, 1f), V2(1f, 1f));
         cImg.rectTransform.anchoredPosition = new Vector2(-18f, -18f);
        
