@@ -45,9 +45,9 @@ public class MatchWidth : MonoBehaviour
             float vFoV;
             // This converts the horizontal FOV to a vertical one. 90° on 1080×1920: tan 45° = 1,
             // times 1920/1080 = 1.78, atan gives 60.6°, so 121.3° vertical.
-            float num1 = Mathf.Tan(0.5f * horizontalFoV * Mathf.Deg2Rad);
-            float num2 = num1 * Screen.height / Screen.width;
-            vFoV = 2.0f * Mathf.Atan(num2) * Mathf.Rad2Deg;
+            float tanHalfHorizontal = Mathf.Tan(0.5f * horizontalFoV * Mathf.Deg2Rad);
+            float tanHalfVertical = tanHalfHorizontal * Screen.height / Screen.width;
+            vFoV = 2.0f * Mathf.Atan(tanHalfVertical) * Mathf.Rad2Deg;
 
             _camera.fieldOfView = vFoV;
         }
