@@ -118,8 +118,8 @@ public partial class GameUISystem : MonoBehaviour
     {
         // Only seen keys that exist in the database and carry this exact eyebrow text count; keys
         // missing from the database are skipped. Each scores 100, so 7 acquired assets give 700.
-        int correctCount = _seen.Count(k => _db.TryGetValue(k, out var e) && e.Eyebrow == "Asset Acquired");
-        return correctCount * 100;
+        int assetsAcquired = _seen.Count(k => _db.TryGetValue(k, out var e) && e.Eyebrow == "Asset Acquired");
+        return assetsAcquired * 100;
     }
 
     void DoGameOver()
