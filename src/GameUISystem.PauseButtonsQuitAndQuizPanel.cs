@@ -394,13 +394,13 @@ public partial class GameUISystem : MonoBehaviour
         _qzScore = 0;
         _qzPicked = -1;
 
-        var btnOnClick = _qzActionBtn;
-        if (btnOnClick != null)
+        var actionBtn = _qzActionBtn;
+        if (actionBtn != null)
         {
             // Listeners are cleared before OnQuizAction is re-added, so only one action handler is
             // attached each time the quiz opens, however many times it opens.
-            btnOnClick.onClick.RemoveAllListeners();
-            btnOnClick.onClick.AddListener(OnQuizAction);
+            actionBtn.onClick.RemoveAllListeners();
+            actionBtn.onClick.AddListener(OnQuizAction);
         }
         // The question is loaded and the theme applied before the panel becomes active, so the
         // first visible frame already shows the right content and colours.
