@@ -381,9 +381,9 @@ public partial class GameUISystem : MonoBehaviour
 
         // Layout is based on the card height minus the 3-unit progress track. Icon and text are
         // centred vertically inside that area.
-        float TH_PADDED = PromptH - 3f;
+        float aboveTrackH = PromptH - 3f;
         float totalTextH = eyebrowH + gap + titleH + gap + hintH;
-        float textTopY   = (TH_PADDED - totalTextH) * 0.5f;
+        float textTopY   = (aboveTrackH - totalTextH) * 0.5f;
 
         // Off-screen start height, 40 units beyond one card height. New cards slide in from here.
         _toastHiddenY = PromptH + 40f;
