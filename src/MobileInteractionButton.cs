@@ -102,7 +102,7 @@ public class MobileInteractionButton : MonoBehaviour
     public float PulseScale = 0.08f;
 
     private int _pulseTweenId = -1;
-    bool shk;
+    bool _shakeStarted;
     private AssetController _assetController;
 
     void Awake()
@@ -147,10 +147,10 @@ public class MobileInteractionButton : MonoBehaviour
         _lastShownFrame  = Time.frameCount;
 
         // Start the shake animation when button appears
-        if (Instance.EnablePulseAnimation && !Instance.shk)
+        if (Instance.EnablePulseAnimation && !Instance._shakeStarted)
         {
             Instance.RandomShake(Instance._btnRT);
-            Instance.shk = true;
+            Instance._shakeStarted = true;
         }
 
         // Try to find AssetController reference if not already set
@@ -244,7 +244,7 @@ public class MobileInteractionButton : MonoBehaviour
     {
     }
 
-    public void RandomShake(RectTransform fbWinRT)
+    public void RandomShake(RectTransform buttonRT)
     {
         // Movement parameters
         float moveDistance = 3.0f; // Small movement distance
@@ -253,8 +253,8 @@ public class MobileInteractionButton : MonoBehaviour
 
         // Shake along the x axis
         LeanTween.moveX(
-            fbWinRT.gameObject,
-            fbWinRT.transform.position.x + moveDistance,
+            buttonRT.gameObject,
+            buttonRT.transform.position.x + moveDistance,
             duration
         ).setEase(LeanTweenType.easeShake)
         .setOnComplete(() =>
@@ -264,10 +264,10 @@ public class MobileInteractionButton : MonoBehaviour
 
             // Each shake schedules the next one after a random 1 to 2 seconds. Both tweens ignore
             // time scale, so the shake continues while the game is paused.
-            LeanTween.delayedCall(fbWinRT.gameObject, delay, () =>
+            LeanTween.delayedCall(buttonRT.gameObject, delay, () =>
             {
                 // Repeat the shake by calling RandomShake recursively
-                RandomShake(fbWinRT);
+                RandomShake(buttonRT);
             }).setIgnoreTimeScale(true);
         }).setIgnoreTimeScale(true);
     }
