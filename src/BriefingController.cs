@@ -98,7 +98,7 @@ public class BriefingController : MonoBehaviour, ISoundRequest
         Queue<string> tempQueue = new Queue<string>();
         // Groups consecutive notes that share a sequenceId into one step. The same id appearing
         // again later, not adjacent, produces a separate step.
-        int prevSequence = mission[0].sequenceId; ;
+        int prevSequence = mission[0].sequenceId;
 
         for (int i = 0; i < mission.Count; i++)
         {
